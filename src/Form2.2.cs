@@ -43,6 +43,8 @@ namespace cctv7
             // Add the newly created state to the list
 
             customStateList.Add(myState);
+            myState.ApictureBox.Tag = locationtxt;
+            selectedcameraresindex = resolutionidx;
 
             // The combobox entry is the picture box name. Later lookups by name take this entry to
             // be unique.
@@ -388,9 +390,8 @@ namespace cctv7
             try
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo(executablePath);
-                // ArgumentList quotes the path as one argument, so spaces in the location do not
-                // split it.
-                startInfo.ArgumentList.Add(currentlocation);
+                // The quoted path is one argument, so spaces in the location do not split it.
+                startInfo.Arguments = "\"" + currentlocation + "\"";
                 Process.Start(startInfo);
             }
             catch (Exception ex)
@@ -579,7 +580,7 @@ namespace cctv7
 
         private void button5_Click(object sender, EventArgs e)
         {
-            controlconfig.LoadControlConfig(this, "configcontv");
+            controlconfig.LoadControlConfig(this, "configcontv.txt");
         }
 
         /// <summary>

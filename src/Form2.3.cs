@@ -118,7 +118,7 @@ namespace cctv7
         }
 
         #region video form2
-        private async Task VidSource_NewFrame(object sender, CustomNewFrameEventArgs args)
+        private async Task VideoSource_NewFrame(object sender, CustomNewFrameEventArgs args)
         {
 
             for (int i = 0; i < customStateList.Count(); i++)
@@ -565,7 +565,7 @@ namespace cctv7
                             // The picture-box Tag holds destinations separated by '%', and at
                             // least two parts are required. Each part is used as a folder prefix
                             // for saving and as a send target.
-                            string[]? tt = customStateList[index].ApictureBox.Tag.ToString().Split("%");
+                            string[]? tt = customStateList[index].ApictureBox.Tag.ToString().Split('%');
 
                             if (tt is not null && tt.Length >= 2)
                             {

@@ -291,7 +291,7 @@ namespace cctv7
 
             if (System.IO.File.Exists(filePath2))
             {
-                var value2 = System.IO.File.ReadAllText(filePath2).Split(",");
+                var value2 = System.IO.File.ReadAllText(filePath2).Split(',');
                 UpdateRichTextBox($"auto log in already setted. id : {value2[0]} pw : ******** if wrong uncheck and check again.. ");
                 return;
             }
@@ -471,7 +471,7 @@ namespace cctv7
 
 
 
-            UpdateRichTextBox1("Process filepath" + executablePathlocal);
+            UpdateRichTextBox("Process filepath" + executablePathlocal);
             var filePath = executablePathlocal + "\\config001";
             if (System.IO.File.Exists(filePath))
             {
@@ -523,7 +523,7 @@ namespace cctv7
             filePath = executablePathlocal + "\\autofix001";
             if (System.IO.File.Exists(filePath))
             {
-                var autoed = System.IO.File.ReadAllText(filePath).Split(",");
+                var autoed = System.IO.File.ReadAllText(filePath).Split(',');
                 var errorreboot = bool.Parse(autoed[2]);
                 UpdateRichTextBox($"auto log in setted. id : {autoed[0]} pw : ******** errorreboot : {errorreboot}");
                 errorrebootcheckBox1.Checked = errorreboot;
@@ -769,7 +769,7 @@ namespace cctv7
             string temp = "";
             if (System.IO.File.Exists(filePath2))
             {
-                var value = System.IO.File.ReadAllText(filePath2).Split(",");
+                var value = System.IO.File.ReadAllText(filePath2).Split(',');
                 temp = $"{value[0]},{value[1]},{errorrebootcheckBox1.Checked}";
             }
             else

@@ -1,9 +1,6 @@
 using AForge.Video.DirectShow;
-using LibreHardwareMonitor.Hardware;
-using OpenCL.Net;
 using System.Net.Mail;
 using System.Net.NetworkInformation;
-using System.Runtime.Intrinsics.X86;
 using System.Timers;
 
 namespace cctv7.codes

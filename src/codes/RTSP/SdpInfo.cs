@@ -263,7 +263,7 @@ namespace cctv7.codes.RTSP
                             // "interleaved=0-1" gives RTP channel 0 and RTCP channel 1. A value
                             // without "-" throws IndexOutOfRangeException, and a non-numeric part
                             // throws FormatException.
-                            string[] stringy = item.Split("=")[1].Split("-");
+                            string[] stringy = item.Split('=')[1].Split('-');
                             setuppObj.Video_rtpchannel_adder = int.Parse(stringy[0].ToString());
                             setuppObj.Video_rtcpchannel_adder = int.Parse(stringy[1].ToString());
                         }
@@ -297,7 +297,7 @@ namespace cctv7.codes.RTSP
                         {
                             // "interleaved=2-3" gives RTP channel 2 and RTCP channel 3, under the
                             // same throw rules as the video case.
-                            string[] stringy = item.Split("=")[1].Split("-");
+                            string[] stringy = item.Split('=')[1].Split('-');
                             setuppObj.Audio_rtpchannel_adder = int.Parse(stringy[0].ToString());
                             setuppObj.Audio_rtcpchannel_adder = int.Parse(stringy[1].ToString());
                         }
@@ -305,7 +305,7 @@ namespace cctv7.codes.RTSP
                         {
                             // The SSRC is kept as text exactly as sent, for example
                             // "ssrc=1A2B3C4D" gives "1A2B3C4D".
-                            setuppObj.Audiossrc = item.Split("=")[1].Trim();
+                            setuppObj.Audiossrc = item.Split('=')[1].Trim();
                         }
                     }
                 }

@@ -1,0 +1,13 @@
+// Stand-in for the product's other programs: served under three names (cctvviewer.exe,
+// registset.exe, cctvautologin.exe), it appends its name and arguments to the stand-ins' log.
+using System;
+using System.IO;
+
+static class Program
+{
+    static void Main(string[] args)
+    {
+        string log = Environment.GetEnvironmentVariable("CCTV_STUB_LOG") ?? "/tmp/cctv-stubs.log";
+        File.AppendAllText(log, AppDomain.CurrentDomain.FriendlyName + " " + string.Join(" ", args) + Environment.NewLine);
+    }
+}
