@@ -168,6 +168,7 @@ namespace cctv7
 
         private Task SavePicture(string folder, string file, Bitmap bitmap)
         {
+            folder = folder.Replace('\\', Path.DirectorySeparatorChar);
             Directory.CreateDirectory(folder);
             // The name may hold a location with path characters; they cannot stand in a file name.
             bitmap.Save(folder + Regex.Replace(file, @"[\\/:*?""<>|]", "_"), ImageFormat.Bmp);

@@ -105,6 +105,17 @@ namespace cctv7.Tests
             return (form1, form2);
         }
 
+        /// <summary>Adds a camera as the user does: the device in comboBox1, then its resolution.</summary>
+        public static object AddCamera(Form2 form2, int device, int resolution)
+        {
+            int count = Run(() => Get<System.Collections.IList>(form2, "customStateList").Count);
+            Run(() => Call(form2, "CamGetList", Get<ComboBox>(form2, "comboBox1")));
+            Run(() => Get<ComboBox>(form2, "comboBox1").SelectedIndex = device);
+            Run(() => Get<ComboBox>(form2, "comboBox2").SelectedIndex = resolution);
+            Assert.True(WaitFor(() => Get<System.Collections.IList>(form2, "customStateList").Count == count + 1));
+            return Run(() => Get<System.Collections.IList>(form2, "customStateList")[count]);
+        }
+
         public static string Text(Form2 form2) => Get<RichTextBox>(form2, "richTextBox1").Text;
 
         /// <summary>Closes the forms without the two-second HorizonForm wait.</summary>
@@ -136,5 +147,26 @@ namespace cctv7.Tests
 
         public static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) =>
             parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+    }
+
+    /// <summary>A test that runs against Form2 opened from Form1, with no settings files.</summary>
+    public abstract class FormTest : IDisposable
+    {
+        protected readonly Form1 form1;
+        protected readonly Form2 form2;
+
+        protected FormTest()
+        {
+            Ui.Clean();
+            (form1, form2) = Ui.Start();
+        }
+
+        public virtual void Dispose() => Ui.Stop(form1, form2);
+
+        protected T Control<T>(string name) => Ui.Get<T>(form2, name);
+
+        protected void Check(string name, bool value) => Ui.Run(() => Control<CheckBox>(name).Checked = value);
+
+        protected void Type(string name, string text) => Ui.Run(() => Control<Control>(name).Text = text);
     }
 }

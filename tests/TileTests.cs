@@ -1,0 +1,158 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using AForge.Video.DirectShow;
+using Xunit;
+
+namespace cctv7.Tests
+{
+    public class TileTests : FormTest
+    {
+        private readonly object state;
+        private readonly PictureBox tile;
+
+        public TileTests()
+        {
+            state = Ui.AddCamera(form2, 0, 0);
+            tile = Ui.Get<PictureBox>(state, "ApictureBox");
+        }
+
+        private VideoCaptureDevice Source => Ui.Get<VideoCaptureDevice>(state, "VideoSource");
+
+        private void Click(MouseButtons button) =>
+            Ui.Run(() => Ui.Call(form2, "cctv_MouseClick", tile, new MouseEventArgs(button, 1, 5, 5, 0)));
+
+        private void Menu(string item)
+        {
+            Click(MouseButtons.Right);
+            Ui.Raise(form2, item + "_Click");
+        }
+
+        [Fact]
+        public void LeftClickSelectsTheCameraAndRightClickOpensItsMenu()
+        {
+            Ui.Run(() => Control<ComboBox>("CCTVLISTCOMBOBOX").SelectedIndex = -1);
+            Click(MouseButtons.Left);
+            Assert.Equal("cctv1", Ui.Run(() => Control<ComboBox>("CCTVLISTCOMBOBOX").SelectedItem));
+            Assert.Equal(@"rec\%share\", Ui.Get<string>(form2, "currentlocation"));
+
+            Click(MouseButtons.Right);
+            Assert.Same(state, Ui.Get(form2, "contextstring"));
+            Assert.True(Ui.Run(() => Control<ContextMenuStrip>("contextMenuStrip1").Visible));
+            Ui.Run(() => Control<ContextMenuStrip>("contextMenuStrip1").Close());
+        }
+
+        [Fact]
+        public void ResetAndTestRestartTheCamera()
+        {
+            Menu("resetCameraToolStripMenuItem");
+            Assert.True(Ui.WaitFor(() => Ui.Text(form2).Contains("cctv1 camera restarted") && Source.IsRunning));
+
+            Menu("testbuttonToolStripMenuItem");
+            Assert.True(Ui.WaitFor(() => Source.VideoResolution == Source.SnapshotResolution && Source.IsRunning));
+            Menu("testbuttonToolStripMenuItem");
+            Assert.True(Ui.WaitFor(() => Source.VideoResolution == Source.VideoCapabilities[0] && Ui.Text(form2).Contains("cctv1 resolution 160x120")));
+        }
+
+        [Fact]
+        public void DismissStopsTheCameraAndRemovesItsTile()
+        {
+            Menu("cameraDismissToolStripMenuItem");
+            Assert.True(Ui.WaitFor(() => Ui.Get<IList>(form2, "customStateList").Count == 0));
+            Assert.False(Source.IsRunning);
+            Assert.True(tile.IsDisposed);
+            Assert.Equal(0, Ui.Run(() => Control<ComboBox>("CCTVLISTCOMBOBOX").Items.Count));
+        }
+
+        [Fact]
+        public void BoostStartsTheBoostTimerAndTimer2BoostsAgain()
+        {
+            Menu("boostfpsToolStripMenuItem");
+            Assert.Equal(1, Ui.Get<int>(state, "wishfpscnt"));
+            Assert.True(Ui.Run(() => Control<System.Windows.Forms.Timer>("boosttimer3").Enabled));
+
+            Ui.Run(() => Ui.Call(form2, "boostfps", state));
+            Assert.Equal(30, Ui.Get<int>(state, "wishfps"));
+            Ui.Set(state, "wishfpscnt", 6);
+            Ui.Raise(form2, "timer2_Tick");
+            // The countdown ended: boostfps ran again and turned the boost off.
+            Assert.Equal(0, Ui.Get<int>(state, "wishfps"));
+
+            Menu("boostfpsToolStripMenuItem");
+            Assert.Equal(0, Ui.Get<int>(state, "wishfpscnt"));
+        }
+
+        [Fact]
+        public void MenuSetsTimeLapseLocationAndToggles()
+        {
+            Menu("timeLapseSetToolStripMenuItem");
+            Assert.Equal("cctv1", Ui.Run(() => Control<TextBox>("TLcctvtxt").Text));
+
+            Type("locationtextBox", @"other\");
+            Menu("locationToolStripMenuItem");
+            Assert.Equal(@"other\", Ui.Get<string>(state, "location"));
+
+            Menu("beepSetToolStripMenuItem");
+            Menu("saveSetToolStripMenuItem");
+            Menu("broadcastToolStripMenuItem");
+            Assert.True(Ui.Get<bool>(state, "beep"));
+            Assert.False(Ui.Get<bool>(state, "save"));
+            Assert.True(Ui.Get<bool>(state, "broadcastbool"));
+            Menu("broadcastToolStripMenuItem");
+            Assert.False(Ui.Get<bool>(state, "broadcastbool"));
+        }
+
+        [Theory]
+        [InlineData("HorizonFormtoolStripMenuItem1")]
+        [InlineData("close box")]
+        public void HorizonFormStopsEverythingAndShowsForm1(string how)
+        {
+            if (how == "close box")
+                Ui.Run(() => form2.Close());
+            else
+                Menu(how);
+            Assert.True(Ui.WaitFor(() => form2.IsDisposed && form1.Visible));
+            Assert.False(Source.IsRunning);
+            Assert.True(tile.IsDisposed);
+        }
+
+        [Fact]
+        public void Timer2RestartsASilentCameraAndRebootsOnlyWhenAsked()
+        {
+            Ui.Run(() => (Task)Ui.Call(form2, "disposeVideoSources", 0)).Wait();
+            Check("devichk", true);
+            Ui.Set(state, "autorecoverycnt", 4);
+            Ui.Raise(form2, "timer2_Tick");
+            Assert.True(Ui.WaitFor(() => Ui.Text(form2).Contains("cctv1 camera restarted") && Source.IsRunning));
+
+            Ui.Run(() => (Task)Ui.Call(form2, "disposeVideoSources", 0)).Wait();
+            Ui.Set(state, "count", 0);
+            Ui.Set(state, "autorecoverycnt", 41);
+            Ui.Raise(form2, "timer2_Tick");
+            Assert.Contains("reset to 0 but not reboot", Ui.Text(form2));
+            Assert.Equal(0, Ui.Get<int>(state, "autorecoverycnt"));
+
+            Check("errorrebootcheckBox1", true);
+            Ui.Set(state, "autorecoverycnt", 41);
+            Ui.Raise(form2, "timer2_Tick");
+            Assert.Contains("window auto location setting not saved.", Ui.Text(form2));
+            Assert.DoesNotContain("shutdown", Ui.LogText());
+        }
+
+        [Fact]
+        public void MainPictureTakesTheTypedSizeAndBadTextIsLogged()
+        {
+            Type("mainpicwidthtxt", "200");
+            Type("mainpicheighttxt", "150");
+            Ui.Raise(form2, "mainpicresizebutton4_Click");
+            Assert.Equal(new Size(200, 150), Ui.Run(() => Control<PictureBox>("pictureBox5").Size));
+
+            Type("mainpicwidthtxt", "wide");
+            Ui.Raise(form2, "mainpicresizebutton4_Click");
+            Assert.Contains("FormatException", Ui.Text(form2));
+            Assert.Equal(new Size(200, 150), Ui.Run(() => Control<PictureBox>("pictureBox5").Size));
+        }
+    }
+}
