@@ -48,5 +48,5 @@ case "${1:-start}" in
         cp --remove-destination "$out/libuser32.so" "$out/cctv7" "$tests/"
         web
         cd "$tests"
-        gui ./cctv7 "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" cctv7.Tests.dll -noshadow -parallel none ;;
+        gui ./cctv7 "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" cctv7.Tests.dll -noshadow -parallel none "${@:2}" ;;
 esac

@@ -144,15 +144,16 @@ namespace cctv7.Tests
         [Fact]
         public void MainPictureTakesTheTypedSizeAndBadTextIsLogged()
         {
-            Type("mainpicwidthtxt", "200");
-            Type("mainpicheighttxt", "150");
+            Type("mainpicwidthtxt", "120");
+            Type("mainpicheighttxt", "90");
             Ui.Raise(form2, "mainpicresizebutton4_Click");
-            Assert.Equal(new Size(200, 150), Ui.Run(() => Control<PictureBox>("pictureBox5").Size));
+            // Mono's X11 driver reports the new height once the server has answered.
+            Assert.True(Ui.WaitFor(() => Control<PictureBox>("pictureBox5").Size == new Size(120, 90)));
 
             Type("mainpicwidthtxt", "wide");
             Ui.Raise(form2, "mainpicresizebutton4_Click");
             Assert.Contains("FormatException", Ui.Text(form2));
-            Assert.Equal(new Size(200, 150), Ui.Run(() => Control<PictureBox>("pictureBox5").Size));
+            Assert.Equal(new Size(120, 90), Ui.Run(() => Control<PictureBox>("pictureBox5").Size));
         }
     }
 }
