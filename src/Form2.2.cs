@@ -391,7 +391,7 @@ namespace cctv7
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo(executablePath);
                 // The quoted path is one argument, so spaces in the location do not split it.
-                startInfo.Arguments = "\"" + currentlocation + "\"";
+                startInfo.Arguments = "\"" + EscapeArgument(currentlocation) + "\"";
                 Process.Start(startInfo);
             }
             catch (Exception ex)

@@ -167,6 +167,9 @@ namespace cctv7.Tests
 
         protected void Check(string name, bool value) => Ui.Run(() => Control<CheckBox>(name).Checked = value);
 
+        // For a check box whose handler opens a dialog: the test thread stays free to answer it.
+        protected void CheckLater(string name, bool value) => Ui.Post(() => Control<CheckBox>(name).Checked = value);
+
         protected void Type(string name, string text) => Ui.Run(() => Control<Control>(name).Text = text);
     }
 }
