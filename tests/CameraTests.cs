@@ -62,6 +62,9 @@ namespace cctv7.Tests
             Assert.Equal(Pixels(expected), Pixels(Tile(state)));
         }
 
+        private static string[] Saved(string folder, string pattern) =>
+            Directory.Exists(Path.Combine(Ui.Folder, folder)) ? Directory.GetFiles(Path.Combine(Ui.Folder, folder), pattern) : new string[0];
+
         [Fact]
         public void CamerasAreListedOnEachDropDownAndAnEmptyFolderIsLogged()
         {
@@ -208,8 +211,8 @@ namespace cctv7.Tests
             Check("savepicturecheck", true);
             Ui.AddCamera(form2, 0, 0);
             string day = DateTime.Now.ToString("yyyyMMdd");
-            Assert.True(Ui.WaitFor(() => Directory.Exists(Path.Combine(Ui.Folder, "rec", day)) && Directory.GetFiles(Path.Combine(Ui.Folder, "share", day), "*.bmp").Any()));
-            string saved = Directory.GetFiles(Path.Combine(Ui.Folder, "rec", day), "*.bmp").First();
+            Assert.True(Ui.WaitFor(() => Saved(Path.Combine("rec", day), "*.bmp").Any() && Saved(Path.Combine("share", day), "*.bmp").Any()));
+            string saved = Saved(Path.Combine("rec", day), "*.bmp").First();
             Assert.StartsWith("0 000rec_%share_ ", Path.GetFileName(saved));
             using (var picture = new Bitmap(saved))
                 Assert.Equal(new Size(320, 240), picture.Size);
@@ -223,9 +226,8 @@ namespace cctv7.Tests
             Check("drawfaceCheckbox", true);
             Ui.Run(() => Control<TextBox>("settingmillsectxt").Text = "10");
             Ui.AddCamera(form2, 0, 0);
-            Assert.True(Ui.WaitFor(() => Directory.Exists(Path.Combine(Ui.Folder, "share")) && Directory.GetFiles(Path.Combine(Ui.Folder, "share"), "010 *.bmp").Any()));
-            Assert.True(Ui.WaitFor(() => Directory.Exists(Path.Combine(Ui.Folder, "imagedetect")) && Directory.GetFiles(Path.Combine(Ui.Folder, "imagedetect"), "*face_detected.bmp").Any()));
-            Assert.NotEmpty(Directory.GetFiles(Path.Combine(Ui.Folder, "rec"), "010 *.bmp"));
+            Assert.True(Ui.WaitFor(() => Saved("share", "010 *.bmp").Any() && Saved("rec", "010 *.bmp").Any()));
+            Assert.True(Ui.WaitFor(() => Saved("imagedetect", "*face_detected.bmp").Any()));
         }
     }
 }
