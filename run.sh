@@ -8,6 +8,8 @@ out=$root/src/bin/Release/net48
 tests=$root/tests/bin/Release/net48
 web_port=${CCTV_WEB_PORT:-8765}
 export PATH=$root/stubs/bin:$PATH CCTV_CAMERAS=${CCTV_CAMERAS:-$root/stubs/cameras} CCTV_STUB_LOG=${CCTV_STUB_LOG:-$root/stubs.log}
+# No run may reach the machine's real shutdown.
+[ "$(command -v shutdown)" = "$root/stubs/bin/shutdown" ] || { echo "stubs/bin/shutdown is missing" >&2; exit 1; }
 
 build() {
     dotnet build -c Release -nologo -v q src/cctv7.csproj
