@@ -25,9 +25,8 @@ namespace cctv7
         public float ProcessFrameSMD(Bitmap frame, float threshold)
         {
             byte[] grey = Grey(frame);
-            byte[] previous = smdPrevious;
-            smdPrevious = grey;
-            if (previous == null || previous.Length != grey.Length)
+            byte[] previous = Keep(ref smdPrevious, grey);
+            if (previous == null)
                 return 0;
             int changed = 0;
             for (int i = 0; i < grey.Length; i++)
@@ -44,9 +43,8 @@ namespace cctv7
         public float ProcessFrameformat(Bitmap frame, int step)
         {
             byte[] grey = Grey(frame);
-            byte[] previous = formatPrevious;
-            formatPrevious = grey;
-            if (previous == null || previous.Length != grey.Length)
+            byte[] previous = Keep(ref formatPrevious, grey);
+            if (previous == null)
                 return 0;
             long sum = 0;
             int count = 0;
@@ -64,9 +62,8 @@ namespace cctv7
         public bool RBGCompare(Bitmap frame)
         {
             byte[] rgb = Rgb(frame);
-            byte[] previous = rgbPrevious;
-            rgbPrevious = rgb;
-            if (previous == null || previous.Length != rgb.Length)
+            byte[] previous = Keep(ref rgbPrevious, rgb);
+            if (previous == null)
                 return true;
             long sum = 0;
             for (int i = 0; i < rgb.Length; i++)
@@ -76,6 +73,15 @@ namespace cctv7
             else
                 lowCount = 0;
             return lowCount < 5;
+        }
+
+        // Keeps this frame for the method's next call and gives the one it saw before, or null when
+        // there is none of the same size.
+        private static byte[] Keep(ref byte[] kept, byte[] frame)
+        {
+            byte[] previous = kept;
+            kept = frame;
+            return previous != null && previous.Length == frame.Length ? previous : null;
         }
 
         private static byte[] Rgb(Bitmap frame)
