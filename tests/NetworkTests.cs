@@ -98,7 +98,8 @@ namespace cctv7.Tests
                 boxes[1].Text = "secret";
             });
             Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(@"registset.exe localmachine SOFTWARE\Microsoft\Windows NT\CurrentVersion\Winlogon set AutoAdminLogon 1")));
-            Assert.DoesNotContain("me", Ui.LogText().Split('\n').Single(line => line.Contains("Winlogon")).Split(new[] { "DefaultUsername" }, StringSplitOptions.None)[1].Substring(0, 2).Trim());
+            // The name typed in the dialog is handed on.
+            Assert.Contains("DefaultUsername me", Ui.LogText());
 
             System.IO.File.WriteAllText(File("autofix001"), "me,secret,False");
             Check("win10autologoncheckbox", false);
