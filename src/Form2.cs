@@ -118,7 +118,7 @@ namespace cctv7
 
             try
             {
-                Process.Start(filePath, currentlocation);
+                Process.Start(filePath, "\"" + EscapeArgument(currentlocation) + "\"");
             }
             catch (Exception ex)
             {
@@ -190,7 +190,7 @@ namespace cctv7
                                 FileInfo fileInfo2 = new FileInfo(outputFilePath!);
                                 fileInfo2.CreationTime = DateTime.Now;
 
-                                Process.Start(outputFilePath, currentlocation2);
+                                Process.Start(outputFilePath, "\"" + EscapeArgument(currentlocation2) + "\"");
                             }
                             catch (Exception ex)
                             {

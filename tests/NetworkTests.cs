@@ -70,15 +70,18 @@ namespace cctv7.Tests
         [Fact]
         public void HistoryFetchesTheViewerAndStartsItWithTheLocation()
         {
-            // Mono reads a backslash in unquoted arguments as an escape, so this location has none.
-            Ui.Set(form2, "currentlocation", "rec");
+            string started = @"cctvviewer.exe rec\%share\" + Environment.NewLine;
+            Ui.Set(form2, "currentlocation", @"rec\%share\");
             Ui.Post(() => Ui.Call(form2, "historybtn_Click", form2, EventArgs.Empty));
             Ui.Answer("Yes");
-            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains("cctvviewer.exe rec")));
+            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(started)));
             Assert.Contains("serverDate : " + DateTime.Now.ToString("yyyyMMdd"), Ui.Text(form2));
             Assert.Contains("currentTime : 16010101", Ui.Text(form2));
 
             // Now the viewer is there and as new as the served one: it starts without a question.
+            System.IO.File.WriteAllText(Ui.Log, "");
+            Ui.Raise(form2, "historybtn_Click");
+            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(started)));
             System.IO.File.WriteAllText(Ui.Log, "");
             Ui.Set(form2, "currentlocation", @"my rec\");
             Ui.Raise(form2, "openRecodedToolStripMenuItem_Click");
