@@ -654,7 +654,14 @@ namespace cctv7
 
                                         }).ConfigureAwait(false);
 
-                                    customStateList[index].ApictureBox.Image.Dispose();
+                                    // The picture is taken out of the tile on the UI thread before it
+                                    // is released, so the tile never paints a disposed image.
+                                    customStateList[index].ApictureBox.BeginInvoke(() =>
+                                    {
+                                        Image shown = customStateList[index].ApictureBox.Image;
+                                        customStateList[index].ApictureBox.Image = null;
+                                        shown?.Dispose();
+                                    });
                                 }
                             }
                         }

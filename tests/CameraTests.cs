@@ -62,6 +62,15 @@ namespace cctv7.Tests
             Assert.Equal(Pixels(expected), Pixels(Tile(state)));
         }
 
+        // Reads the size of each image the tile holds for some seconds, as its paint does; returns how often it held one.
+        private static int Shown(PictureBox tile, int seconds)
+        {
+            int shown = 0;
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(10))
+                shown += Ui.Run(() => tile.Image?.Width > 0 ? 1 : 0);
+            return shown;
+        }
+
         private static string[] Saved(string folder, string pattern) =>
             Directory.Exists(Path.Combine(Ui.Folder, folder)) ? Directory.GetFiles(Path.Combine(Ui.Folder, folder), pattern) : new string[0];
 
@@ -204,12 +213,13 @@ namespace cctv7.Tests
         }
 
         [Fact]
-        public void PicturesAreSavedIntoEachDestinationOfTheTile()
+        public void PicturesAreSavedIntoEachDestinationOfTheTileWhichStaysPaintable()
         {
             Check("settingcheck", true);
             Check("sensorcheck", true);
             Check("savepicturecheck", true);
-            Ui.AddCamera(form2, 0, 0);
+            // Every image the tile holds while pictures are saved can still be painted.
+            Shown(Ui.Get<PictureBox>(Ui.AddCamera(form2, 0, 0), "ApictureBox"), 3);
             string day = DateTime.Now.ToString("yyyyMMdd");
             Assert.True(Ui.WaitFor(() => Saved(Path.Combine("rec", day), "*.bmp").Any() && Saved(Path.Combine("share", day), "*.bmp").Any()));
             string saved = Saved(Path.Combine("rec", day), "*.bmp").First();
