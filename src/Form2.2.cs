@@ -195,13 +195,12 @@ namespace cctv7
 
             for (int i = 0; i < customStateList.Count; i++)
             {
-                // Frames counted since the previous tick become the fps figure. count is cleared
-                // at the end of the loop.
-                customStateList[i].fps = customStateList[i].count;
+                // No frame counted since the previous tick means the camera stalled. count is
+                // cleared at the end of the loop.
 
 
 
-                if (customStateList[i].fps == 0)
+                if (customStateList[i].count == 0)
                 {
                     // Counts consecutive ticks with no frames. Any frame resets it to 0.
                     customStateList[i].autorecoverycnt++;

@@ -129,15 +129,15 @@ namespace cctv7
                 // event args. A frame with no matching state does nothing.
                 if (args.UserState == customStateList[index])
                 {
-                    // timerint and count always move together and are reset together, so this
-                    // passes the first N frames of every 1000, where N is the frame-limit text.
-                    // Example: N = 30 lets frames 1–30 through and drops 31–999; frame 1000 resets
-                    // both counters and is processed. A limit of 0 turns the filter off. int.Parse
+                    // Every frame is counted for timer2, which clears count each second, so the
+                    // frame limit passes the first N frames of each second, where N is the
+                    // frame-limit text, and drops the rest. timerint also clears count every 1000
+                    // frames under the limit. A limit of 0 turns the filter off. int.Parse
                     // throws on non-numeric text, and this code sits outside any try.
+                    customStateList[index].count++;
                     if (fpssettingcheck.Checked & !abc.checkstopwatch)
                     {
                         customStateList[index].timerint++;
-                        customStateList[index].count++;
                         if (customStateList[index].timerint == 1000)
                         {
 

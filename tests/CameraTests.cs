@@ -194,10 +194,22 @@ namespace cctv7.Tests
 
             Check("fpssettingcheck", true);
             Ui.Run(() => Control<TextBox>("fpscounttxt").Text = "1");
-            Ui.Set(state, "count", 0);
+            Ui.Raise(form2, "timer2_Tick");
             Deliver(state, Frame("cam2_still", 0));
             Deliver(state, Frame("cam2_still", 0));
             Assert.Equal(1, Ui.Get<int>(state, "fps"));
+        }
+
+        [Theory]
+        [InlineData("0")]
+        [InlineData("5")]
+        public void TheRunningCameraIsStillDrawnUnderTheFrameLimit(string limit)
+        {
+            PictureBox tile = Ui.Get<PictureBox>(Ui.AddCamera(form2, 1, 0), "ApictureBox");
+            Type("fpscounttxt", limit);
+            Check("fpssettingcheck", true);
+            Ticks(2);
+            Assert.True(Shown(tile, 3) > 0);
         }
 
         [Fact]

@@ -118,27 +118,49 @@ namespace cctv7.Tests
             Assert.True(tile.IsDisposed);
         }
 
-        [Fact]
-        public void Timer2RestartsASilentCameraAndRebootsOnlyWhenAsked()
+        // timer2's tick as the timer raises it, the given number of times.
+        private void Tick(int count)
         {
+            for (int i = 0; i < count; i++)
+                Ui.Raise(form2, "timer2_Tick");
+        }
+
+        // Stops the camera once it has sent a frame; the next tick clears the frames counted before.
+        private void Stall()
+        {
+            Assert.True(Ui.WaitFor(() => Ui.Get<int>(state, "count") > 0));
             Ui.Run(() => (Task)Ui.Call(form2, "disposeVideoSources", 0)).Wait();
+            Tick(1);
+        }
+
+        [Fact]
+        public void Timer2RestartsOnlyAStalledCameraAndRebootsOnlyWhenAsked()
+        {
             Check("devichk", true);
-            Ui.Set(state, "autorecoverycnt", 4);
-            Ui.Raise(form2, "timer2_Tick");
+            Ticks(6);
+            Assert.DoesNotContain("camera restarted", Ui.Text(form2));
+            Assert.Equal(0, Ui.Get<int>(state, "autorecoverycnt"));
+
+            Ui.Run(() => Control<System.Windows.Forms.Timer>("timer2").Stop());
+            Stall();
+            Tick(4);
+            Assert.DoesNotContain("camera restarted", Ui.Text(form2));
+            Tick(1);
             Assert.True(Ui.WaitFor(() => Ui.Text(form2).Contains("cctv1 camera restarted") && Source.IsRunning));
 
-            Ui.Run(() => (Task)Ui.Call(form2, "disposeVideoSources", 0)).Wait();
-            Ui.Set(state, "count", 0);
-            Ui.Set(state, "autorecoverycnt", 41);
-            Ui.Raise(form2, "timer2_Tick");
+            Check("devichk", false);
+            Stall();
+            Tick(40);
+            Assert.DoesNotContain("error count over 40", Ui.Text(form2));
+            Tick(1);
             Assert.Contains("reset to 0 but not reboot", Ui.Text(form2));
             Assert.Equal(0, Ui.Get<int>(state, "autorecoverycnt"));
 
             Check("errorrebootcheckBox1", true);
-            Ui.Set(state, "autorecoverycnt", 41);
-            Ui.Raise(form2, "timer2_Tick");
-            Assert.Contains("window auto location setting not saved.", Ui.Text(form2));
-            Assert.DoesNotContain("shutdown", Ui.LogText());
+            System.IO.File.WriteAllText(System.IO.Path.Combine(Ui.Folder, "config001"), "");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(Ui.Folder, "cctvset001"), "");
+            Tick(41);
+            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains("shutdown /r /f /t 0")));
         }
 
         [Fact]

@@ -171,5 +171,15 @@ namespace cctv7.Tests
         protected void CheckLater(string name, bool value) => Ui.Post(() => Control<CheckBox>(name).Checked = value);
 
         protected void Type(string name, string text) => Ui.Run(() => Control<Control>(name).Text = text);
+
+        /// <summary>Waits for the given number of timer2 ticks, which come once a second.</summary>
+        protected void Ticks(int count)
+        {
+            int ticks = 0;
+            EventHandler tick = (sender, e) => ticks++;
+            Ui.Run(() => Control<System.Windows.Forms.Timer>("timer2").Tick += tick);
+            Assert.True(Ui.WaitFor(() => ticks >= count, count + 5));
+            Ui.Run(() => Control<System.Windows.Forms.Timer>("timer2").Tick -= tick);
+        }
     }
 }
