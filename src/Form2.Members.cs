@@ -191,7 +191,9 @@ namespace cctv7
                 foreach (Rectangle face in FaceDetector.DetectFaces(bitmap))
                     graphics.DrawRectangle(Pens.Red, face);
             }
-            return Task.FromResult(bitmap);
+            // A copy of its own: the caller saves and disposes the bitmap it passed while the
+            // continuation still uses the result.
+            return Task.FromResult(new Bitmap(bitmap));
         }
 
         private void serverstartfunction()

@@ -250,6 +250,12 @@ namespace cctv7.Tests
             Ui.AddCamera(form2, 0, 0);
             Assert.True(Ui.WaitFor(() => Saved("share", "010 *.bmp").Any() && Saved("rec", "010 *.bmp").Any()));
             Assert.True(Ui.WaitFor(() => Saved("imagedetect", "*face_detected.bmp").Any()));
+
+            // The forwarded picture is one of its own: the caller disposes the one it passed.
+            Bitmap passed = Frame("cam1_moving", 0);
+            Bitmap forwarded = ((System.Threading.Tasks.Task<Bitmap>)Ui.Call(form2, "DetectFace2", passed)).Result;
+            passed.Dispose();
+            Assert.Equal(160, forwarded.Width);
         }
     }
 }
