@@ -190,7 +190,7 @@ namespace cctv7
                                 FileInfo fileInfo2 = new FileInfo(outputFilePath!);
                                 fileInfo2.CreationTime = DateTime.Now;
 
-                                Process.Start(outputFilePath, "\"" + EscapeArgument(currentlocation2) + "\"");
+                                Process.Start(outputFilePath, currentlocation2 == "" ? "" : "\"" + EscapeArgument(currentlocation2) + "\"");
                             }
                             catch (Exception ex)
                             {

@@ -94,6 +94,8 @@ namespace cctv7.Tests
             CheckLater("win10autologoncheckbox", true);
             Ui.Answer("Yes");
             Assert.True(Ui.WaitFor(() => System.IO.File.Exists(File("registset.exe"))));
+            // The freshly served program starts with no argument.
+            Assert.True(Ui.WaitFor(() => Ui.LogText().Split('\n').Contains("registset.exe")));
             Ui.Answer("확인", dialog =>
             {
                 TextBox[] boxes = dialog.Controls.OfType<TextBox>().ToArray();

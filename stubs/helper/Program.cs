@@ -8,6 +8,6 @@ static class Program
     static void Main(string[] args)
     {
         string log = Environment.GetEnvironmentVariable("CCTV_STUB_LOG") ?? "/tmp/cctv-stubs.log";
-        File.AppendAllText(log, AppDomain.CurrentDomain.FriendlyName + " " + string.Join(" ", args) + Environment.NewLine);
+        File.AppendAllText(log, AppDomain.CurrentDomain.FriendlyName + (args.Length == 0 ? "" : " " + string.Join(" ", args)) + Environment.NewLine);
     }
 }
