@@ -177,11 +177,8 @@ namespace cctv7
 
         private async Task SendPicture(Bitmap bitmap, string name, int millis, string target)
         {
-            using (Bitmap copy = (Bitmap)bitmap.Clone())
-            {
-                await Task.Delay(millis);
-                await SavePicture(target, name + " " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + ".bmp", copy);
-            }
+            await Task.Delay(millis);
+            await SavePicture(target, name + " " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + ".bmp", bitmap);
         }
 
         private Task<Bitmap> DetectFace2(Bitmap bitmap)
