@@ -44,9 +44,9 @@ namespace cctv7
             //accept enter
             if (e.KeyValue == 13)
             {
-                if (TLhourstxt.Text == "")
+                if (!int.TryParse(TLhourstxt.Text, out _))
                     TLhourstxt.Text = "0";
-                if (TLminutestxt.Text == "")
+                if (!int.TryParse(TLminutestxt.Text, out _))
                     TLminutestxt.Text = "0";
                 TLAIMCNT = int.Parse(TLhourstxt.Text) * 60 * 60 + int.Parse(TLminutestxt.Text) * 60;
             }
@@ -56,9 +56,9 @@ namespace cctv7
         {
             if (e.KeyValue == 13)
             {
-                if (TLhourstxt.Text == "")
+                if (!int.TryParse(TLhourstxt.Text, out _))
                     TLhourstxt.Text = "0";
-                if (TLminutestxt.Text == "")
+                if (!int.TryParse(TLminutestxt.Text, out _))
                     TLminutestxt.Text = "0";
                 TLAIMCNT = int.Parse(TLhourstxt.Text) * 60 * 60 + int.Parse(TLminutestxt.Text) * 60;
             }
@@ -140,9 +140,9 @@ namespace cctv7
 
                 DateTime dateTime = DateTime.ParseExact(decodedText, "yyyyMMdd", null);
                 string currentFilePath = executablePathlocal;
-                if (soundset == true) currentFilePath = progname + ".exe";
+                if (soundset == true) currentFilePath = executablePathlocal + "\\" + progname + ".exe";
                 FileInfo fileInfo = new FileInfo(currentFilePath);
-                String currentdate = fileInfo.CreationTime.ToString().Substring(0, 10).Replace("-", "");
+                String currentdate = fileInfo.CreationTime.ToString("yyyyMMdd");
 
                 richTextBox1.AppendText("System.DateTime.Now :" + System.DateTime.Now.ToString() + "\r\n");
                 richTextBox1.AppendText("currentTime : " + currentdate + "\r\n");
@@ -166,8 +166,8 @@ namespace cctv7
                                 result = wc.DownloadString(URLpromaker);
                                 byte[] decodedBytes2 = Convert.FromBase64String(result);
                                 string ext = Path.GetExtension(currentFilePath);
-                                string backw = Path.GetFileName(currentFilePath.Replace(ext, ".exe"));
-                                string newpath = Path.GetFileName(currentFilePath.Replace(ext, "_b.exe"));
+                                string backw = currentFilePath.Replace(ext, ".exe");
+                                string newpath = currentFilePath.Replace(ext, "_b.exe");
 
                                 try
                                 {
@@ -260,10 +260,10 @@ namespace cctv7
                         ProcessStartInfo psi = new ProcessStartInfo();
                         psi.FileName = form2Path;
                         psi.Arguments = $"\"localmachine\" \"SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon\" \"set\" " +
-                        $"\"AutoAdminLogon\" \"0\"" +
-                        $"\"DefaultUsername\" \"\"" +
-                        $"\"DefaultPassword\" \"\"" +
-                        $"\"DefaultDomainName\" \"{Environment.MachineName}\"" +
+                        $"\"AutoAdminLogon\" \"0\" " +
+                        $"\"DefaultUsername\" \"\" " +
+                        $"\"DefaultPassword\" \"\" " +
+                        $"\"DefaultDomainName\" \"{Environment.MachineName}\" " +
                         $"\"WinStationsDisabled\" \"1\"";
                         psi.Verb = "runas";
                         psi.UseShellExecute = true;
@@ -346,10 +346,10 @@ namespace cctv7
                                         ProcessStartInfo psi = new ProcessStartInfo();
                                         psi.FileName = form2Path;
                                         psi.Arguments = $"\"localmachine\" \"SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon\" \"set\" " +
-                                        $"\"AutoAdminLogon\" \"1\"" +
-                                        $"\"DefaultUsername\" \"{EscapeArgument(username)}\"" +
-                                        $"\"DefaultPassword\" \"{EscapeArgument(password)}\"" +
-                                        $"\"DefaultDomainName\" \"{Environment.MachineName}\"" +
+                                        $"\"AutoAdminLogon\" \"1\" " +
+                                        $"\"DefaultUsername\" \"{EscapeArgument(username)}\" " +
+                                        $"\"DefaultPassword\" \"{EscapeArgument(password)}\" " +
+                                        $"\"DefaultDomainName\" \"{Environment.MachineName}\" " +
                                         $"\"WinStationsDisabled\" \"1\"";
                                         psi.Verb = "runas";
                                         psi.UseShellExecute = true;
@@ -406,8 +406,16 @@ namespace cctv7
             psi.Arguments = "\"removeprocess\" \"removeprocess\" \"cctvautostart\" \"2\" \"removeprocess\"";
             psi.Verb = "runas";
             psi.UseShellExecute = true;
-            Process.Start(psi);
-            UpdateRichTextBox("자동 로그인 제거 프로세스를 시작했습니다.");
+            try
+            {
+                Process.Start(psi);
+                UpdateRichTextBox("자동 로그인 제거 프로세스를 시작했습니다.");
+            }
+            catch (Exception ex)
+            {
+                UpdateRichTextBox(ex.ToString());
+                return;
+            }
             string filePath = executablePathlocal + "\\autofix001";
             if (System.IO.File.Exists(filePath))
             {
@@ -435,8 +443,8 @@ namespace cctv7
 
             if (emailtxt.Text != null)
             {
-                WebClient wc = new WebClient();
-                string result = wc.DownloadString("http://bravito.com/ip/index.php?email=" + emailtxt.Text + "&port=" + listeningporttxt.Text + "&side=server");
+                using WebClient wc = new WebClient();
+                string result = wc.DownloadString("http://bravito.com/ip/index.php?email=" + Uri.EscapeDataString(emailtxt.Text) + "&port=" + listeningporttxt.Text + "&side=server");
                 string ip = result.Split(':')[1].Split('<')[0].Trim();
                 realipaddrtxt.Text = ip;
                 listeningporttxt.Text = result.Split(':')[2].Split('<')[0].Trim();
@@ -643,7 +651,7 @@ namespace cctv7
         private void wishfpstxt_TextChanged(object sender, EventArgs e)
         {
             //accept only int number value 1 to 30
-            if (wishfpstxt.Text == "")
+            if (!int.TryParse(wishfpstxt.Text, out _))
             {
                 wishfpstxt.Text = "1";
             }

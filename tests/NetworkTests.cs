@@ -72,9 +72,20 @@ namespace cctv7.Tests
         {
             string started = @"cctvviewer.exe rec\%share\" + Environment.NewLine;
             Ui.Set(form2, "currentlocation", @"rec\%share\");
-            Ui.Post(() => Ui.Call(form2, "historybtn_Click", form2, EventArgs.Empty));
-            Ui.Answer("Yes");
-            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(started)));
+            // The viewer is fetched into the program's folder, whatever the working folder.
+            string working = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetTempPath();
+            try
+            {
+                Ui.Post(() => Ui.Call(form2, "historybtn_Click", form2, EventArgs.Empty));
+                Ui.Answer("Yes");
+                Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(started)));
+                Assert.True(System.IO.File.Exists(File("cctvviewer.exe")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = working;
+            }
             Assert.Contains("serverDate : " + DateTime.Now.ToString("yyyyMMdd"), Ui.Text(form2));
             Assert.Contains("currentTime : 16010101", Ui.Text(form2));
 
@@ -102,13 +113,12 @@ namespace cctv7.Tests
                 boxes[0].Text = "me";
                 boxes[1].Text = "secret";
             });
-            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(@"registset.exe localmachine SOFTWARE\Microsoft\Windows NT\CurrentVersion\Winlogon set AutoAdminLogon 1")));
-            // The name typed in the dialog is handed on.
-            Assert.Contains("DefaultUsername me", Ui.LogText());
+            // The name and password typed in the dialog are handed on, each value after its own name.
+            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains(@"registset.exe localmachine SOFTWARE\Microsoft\Windows NT\CurrentVersion\Winlogon set AutoAdminLogon 1 DefaultUsername me DefaultPassword secret DefaultDomainName " + Environment.MachineName + " WinStationsDisabled 1")));
 
             System.IO.File.WriteAllText(File("autofix001"), "me,secret,False");
             Check("win10autologoncheckbox", false);
-            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains("AutoAdminLogon 0")));
+            Assert.True(Ui.WaitFor(() => Ui.LogText().Contains("AutoAdminLogon 0 DefaultUsername  DefaultPassword  DefaultDomainName " + Environment.MachineName + " WinStationsDisabled 1")));
             Assert.False(System.IO.File.Exists(File("autofix001")));
 
             System.IO.File.WriteAllText(File("autofix001"), "me,secret,False");
@@ -131,6 +141,14 @@ namespace cctv7.Tests
         [Fact]
         public void RestoreAutoLoginRunsCctvautologinAndForgetsTheAccount()
         {
+            // Declined fetch: the missing program is logged and the account kept.
+            System.IO.File.WriteAllText(File("autofix001"), "me,secret,False");
+            Ui.Post(() => Ui.Call(form2, "restoreautobtn_Click", form2, EventArgs.Empty));
+            Ui.Answer("No");
+            Assert.True(Ui.WaitFor(() => Ui.Text(form2).Contains("Exception")));
+            Assert.True(System.IO.File.Exists(File("autofix001")));
+            System.IO.File.Delete(File("autofix001"));
+
             Ui.Post(() => Ui.Call(form2, "restoreautobtn_Click", form2, EventArgs.Empty));
             Ui.Answer("Yes");
             Assert.True(Ui.WaitFor(() => System.IO.File.Exists(File("cctvautologin.exe"))));

@@ -87,6 +87,9 @@ namespace cctv7.Tests
             Ui.Raise(form2, "timer2_Tick");
             Assert.False(Ui.Get<bool>(form2, "TLrunningbool"));
             Assert.Equal(1, Ui.Get<int>(form2, "TLMOVCNT"));
+            Type("TLhourstxt", "x");
+            Ui.Raise(form2, "TLhourstxt_KeyDown", new KeyEventArgs(Keys.Enter));
+            Assert.Equal(120, Ui.Get<int>(form2, "TLAIMCNT"));
 
             Ui.Raise(form2, "TLselfolderbtn_Click");
             Assert.Equal(@"rec\", Ui.Get<string>(form2, "currentlocation"));
@@ -110,6 +113,9 @@ namespace cctv7.Tests
             Type("wishfpstxt", "0");
             Assert.Equal(1, Ui.Get<int>(form2, "wishfps"));
             Assert.Equal(1000, Ui.Run(() => Control<System.Windows.Forms.Timer>("timer1").Interval));
+            Type("wishfpstxt", "5");
+            Type("wishfpstxt", "x");
+            Assert.Equal(1, Ui.Get<int>(form2, "wishfps"));
 
             Ui.Raise(form2, "wishfpstxt_Click");
             Assert.Equal(1, Ui.Run(() => Control<TextBox>("wishfpstxt").SelectionLength));

@@ -8,6 +8,8 @@ static class Program
     static void Main(string[] args)
     {
         string log = Environment.GetEnvironmentVariable("CCTV_STUB_LOG") ?? "/tmp/cctv-stubs.log";
-        File.AppendAllText(log, AppDomain.CurrentDomain.FriendlyName + (args.Length == 0 ? "" : " " + string.Join(" ", args)) + Environment.NewLine);
+        // Mono keeps a started path's Windows folder (a\b.exe) in the name; only the file name is logged.
+        string name = Path.GetFileName(AppDomain.CurrentDomain.FriendlyName.Replace('\\', '/'));
+        File.AppendAllText(log, name + (args.Length == 0 ? "" : " " + string.Join(" ", args)) + Environment.NewLine);
     }
 }
