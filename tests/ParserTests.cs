@@ -24,10 +24,18 @@ namespace cctv7.Tests
             SdpInfo sdp = SdpInfo.Parse(Sdp);
             Assert.Equal(("H264", 96, "640028", 1, "Z2QAKA==,aO48sA==", "25.000"),
                 (sdp.VideoCodec, sdp.VideoPayloadType, sdp.ProfileLevelId, sdp.PacketizationMode, sdp.SpropParameterSets, sdp.framerate));
-            Assert.Equal(("MP4A-LATM", 97, 48000, 1, "400024203fc0", "0", "1", 97),
+            Assert.Equal(("MP4A-LATM", 97, 48000, 2, "400024203fc0", "0", "1", 97),
                 (sdp.AudioCodec, sdp.AudioPayloadType, sdp.AudioSampleRate, sdp.AudioChannels, sdp.AudioConfig, sdp.Audiocpresent, sdp.AudioProfileLevelId, sdp.audio_codec_type_num));
             Assert.Equal(new[] { "trackID=1", "trackID=2" }, sdp.control);
             Assert.Null(SdpInfo.Parse("m=video 0 RTP/AVP 96").control);
+
+            // A session-level control, absolute URLs, MPEG4-GENERIC audio with its fmtp spaced and
+            // without config, as a doorbell sends it.
+            sdp = SdpInfo.Parse("a=control:*\nm=video 0 RTP/AVP 96\na=fmtp:96 profile-level-id=42e01f\na=control:rtsp://cam/v\n" +
+                "m=audio 0 RTP/AVP 97\na=rtpmap:97 MPEG4-GENERIC/16000/1\na=fmtp:97 profile-level-id=1; mode=AAC-hbr; cpresent=0\na=control:rtsp://cam/a");
+            Assert.Equal(new[] { "rtsp://cam/v", "rtsp://cam/a" }, sdp.control);
+            Assert.Equal(("42e01f", "1", "0"), (sdp.ProfileLevelId, sdp.AudioProfileLevelId, sdp.Audiocpresent));
+            Assert.Equal(("MPEG4-GENERIC", 97, 16000), (sdp.AudioCodec, sdp.AudioPayloadType, sdp.AudioSampleRate));
         }
 
         [Fact]
@@ -90,15 +98,21 @@ namespace cctv7.Tests
             }
         }
 
-        // High profile 1920x1088 coded, cropped to 1080, 25 frames a second.
-        private static NalWriter Sps(int frameMbsOnly) => new NalWriter()
-            .Bits(8, 0x67).Bits(8, 100).Bits(8, 0).Bits(8, 40).UE(0)
-            .UE(1).UE(0).UE(0).Bits(1, 0).Bits(1, 0)
-            .UE(0).UE(0).UE(2).UE(4).Bits(1, 0)
-            .UE(119).UE(frameMbsOnly == 1 ? 67 : 33).Bits(1, frameMbsOnly).Bits(frameMbsOnly == 1 ? 0 : 1, 0).Bits(1, 1)
-            .Bits(1, 1).UE(0).UE(0).UE(0).UE(4)
-            .Bits(1, 1).Bits(1, 1).Bits(8, 1).Bits(1, 0).Bits(1, 0).Bits(1, 0)
-            .Bits(1, 1).Bits(32, 1).Bits(32, 50).Bits(1, 1).Bits(1, 0).Bits(1, 0).Bits(1, 0).Bits(1, 0);
+        // High profile 1920x1088 coded, cropped to 1080 (and cropSide on the left and right), 25
+        // frames a second; with scalingList, one scaling list that its first delta ends.
+        private static NalWriter Sps(int frameMbsOnly, int cropSide = 0, bool scalingList = false)
+        {
+            NalWriter sps = new NalWriter()
+                .Bits(8, 0x67).Bits(8, 100).Bits(8, 0).Bits(8, 40).UE(0)
+                .UE(1).UE(0).UE(0).Bits(1, 0).Bits(1, scalingList ? 1 : 0);
+            if (scalingList)
+                sps.Bits(1, 1).SE(-8).Bits(7, 0);
+            return sps.UE(0).UE(0).UE(2).UE(4).Bits(1, 0)
+                .UE(119).UE(frameMbsOnly == 1 ? 67 : 33).Bits(1, frameMbsOnly).Bits(frameMbsOnly == 1 ? 0 : 1, 0).Bits(1, 1)
+                .Bits(1, 1).UE(cropSide).UE(cropSide).UE(0).UE(4)
+                .Bits(1, 1).Bits(1, 1).Bits(8, 1).Bits(1, 0).Bits(1, 0).Bits(1, 0)
+                .Bits(1, 1).Bits(32, 1).Bits(32, 50).Bits(1, 1).Bits(1, 0).Bits(1, 0).Bits(1, 0).Bits(1, 0);
+        }
 
         [Fact]
         public void SpsGivesTheCroppedSizeAndFrameRate()
@@ -108,6 +122,10 @@ namespace cctv7.Tests
             H264Parser.SpsInfo info = H264Parser.ParseSpsBase64(sps);
             Assert.Equal((100, 40, 1920, 1080, 25.0), (info.profile_idc, info.level_idc, info.width, info.height, info.FrameRate));
             Assert.Equal((4, 1, 1, 64), (info.max_num_ref_frames, info.sarWidth, info.sarHeight, info.max_pic_order_cnt_lsb));
+
+            // 4:2:0 crops the sides in units of two columns; a scaling list ended early holds no more deltas.
+            info = H264Parser.ParseSpsBase64(Sps(1, 8, true).Base64());
+            Assert.Equal((1888, 1080, 25.0), (info.width, info.height, info.FrameRate));
         }
 
         [Fact]
@@ -147,6 +165,9 @@ namespace cctv7.Tests
             Assert.Null(fu.ProcessFu(new byte[] { 0x62, 0x01, 0x93, 1, 2 }));
             Assert.Null(fu.ProcessFu(new byte[] { 0x62, 0x01, 0x13, 3 }));
             Assert.Equal(new byte[] { 0, 0, 0, 1, 0x26, 0x01, 1, 2, 3, 4 }, fu.ProcessFu(new byte[] { 0x62, 0x01, 0x53, 4 }));
+            // An aggregation packet (VPS and SPS) gives each of its NAL units behind a start code.
+            Assert.Equal(new byte[] { 0, 0, 0, 1, 0x40, 0x01, 7, 0, 0, 0, 1, 0x42, 0x01 },
+                fu.ProcessFu(new byte[] { 0x60, 0x01, 0, 3, 0x40, 0x01, 7, 0, 2, 0x42, 0x01 }));
         }
 
         [Fact]

@@ -153,12 +153,12 @@ namespace cctv7.codes.RTSP
             }
             else if (info.chroma_format_idc == 1)
             {
-                CropUnitX = 1;
+                CropUnitX = 2;
                 CropUnitY = 2 * (2 - info.frame_mbs_only_flag);
             }
             else if (info.chroma_format_idc == 2)
             {
-                CropUnitX = 1;
+                CropUnitX = 2;
                 CropUnitY = 2 - info.frame_mbs_only_flag;
             }
             else
@@ -261,8 +261,8 @@ namespace cctv7.codes.RTSP
         }
 
         /// <summary>
-        /// Reads sizeOfList signed deltas and discards them. Only the reader's resulting position
-        /// matters to the caller.
+        /// Reads the signed deltas and discards them; once nextScale is 0 the list holds no more.
+        /// Only the reader's resulting position matters to the caller.
         /// </summary>
         private static void SkipScalingList(BitReader br, int sizeOfList)
         {
@@ -270,10 +270,13 @@ namespace cctv7.codes.RTSP
             int nextScale = 8;
             for (int j = 0; j < sizeOfList; j++)
             {
-                int delta_scale = br.ReadSE();
-                // Adding 256 before the modulo keeps the result in 0..255 when delta_scale is
-                // negative.
-                nextScale = (lastScale + delta_scale + 256) % 256;
+                if (nextScale != 0)
+                {
+                    int delta_scale = br.ReadSE();
+                    // Adding 256 before the modulo keeps the result in 0..255 when delta_scale is
+                    // negative.
+                    nextScale = (lastScale + delta_scale + 256) % 256;
+                }
                 lastScale = (nextScale == 0) ? lastScale : nextScale;
             }
         }

@@ -6,6 +6,7 @@ namespace cctv7.codes.RTSP
     /// <summary>
     /// H265FuReassembler:
     /// - Handles RFC7798 FU reassembly (NAL type 49).
+    /// - Splits aggregation packets (NAL type 48) into their NAL units, all in one Annex B output.
     /// - Any other NAL type is returned directly as Annex B output.
     /// - For FU fragments collects until the End bit.
     /// - Returns null if fragments incomplete.
@@ -42,6 +43,22 @@ namespace cctv7.codes.RTSP
             byte h2 = rtpPayload[2];
 
             int nalType = GetNalType(h0);
+
+            // Aggregation packet: after its 2-byte header, each NAL unit follows its 16-bit size.
+            if (nalType == 48)
+            {
+                var units = new MemoryStream();
+                for (int pos = 2; pos + 2 <= rtpPayload.Length;)
+                {
+                    int size = (rtpPayload[pos] << 8) | rtpPayload[pos + 1];
+                    pos += 2;
+                    if (pos + size > rtpPayload.Length) break;
+                    units.Write(new byte[] { 0x00, 0x00, 0x00, 0x01 }, 0, 4);
+                    units.Write(rtpPayload, pos, size);
+                    pos += size;
+                }
+                return units.ToArray();
+            }
 
             // Non-FU NAL units: output directly with 0x00000001 prefix
             if (nalType != 49)

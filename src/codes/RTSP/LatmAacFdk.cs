@@ -14,22 +14,22 @@ namespace cctv7.codes.RTSP
     /// </summary>
     class LatmAacFdk
     {
-        [DllImport("fdk-aac.dll")]
+        [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern IntPtr aacDecoder_Open(int transportFmt, int nrOfLayers);
 
-        [DllImport("fdk-aac.dll")]
+        [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern unsafe int aacDecoder_ConfigRaw(IntPtr hDecoder, byte** conf, uint* confLen);
 
-        [DllImport("fdk-aac.dll")]
+        [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern int aacDecoder_SetParam(IntPtr hDecoder, int param, int value);
 
-        [DllImport("fdk-aac.dll")]
+        [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern unsafe int aacDecoder_Fill(IntPtr hDecoder, byte** buffer, uint* bufferSize, uint* bytesValid);
 
-        [DllImport("fdk-aac.dll")]
+        [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern int aacDecoder_DecodeFrame(IntPtr hDecoder, [Out] short[] pcmOut, int outSize, int flags);
 
-        [DllImport("fdk-aac.dll")]
+        [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern void aacDecoder_Close(IntPtr decoder);
 
 
@@ -51,7 +51,7 @@ namespace cctv7.codes.RTSP
         }
 
         [DllImport("fdk-aac.dll", CallingConvention = CallingConvention.Cdecl)]
-        static extern StreamInfo aacDecoder_GetStreamInfo(IntPtr decoder);
+        static extern IntPtr aacDecoder_GetStreamInfo(IntPtr decoder);
 
 
         private IntPtr _dec;
@@ -66,7 +66,9 @@ namespace cctv7.codes.RTSP
         const int AAC_DEC_NOT_ENOUGH_BITS = 0x1002;
         public unsafe void Init(byte[] asc,h264decoder.RtpMapInfo rtpmapinfo)
         {
-            // Open decoder in LATM mode (7)
+            // Open decoder in LATM mode (7), closing the one of an earlier Init
+            if (_dec != IntPtr.Zero)
+                aacDecoder_Close(_dec);
             _dec = aacDecoder_Open(7, 1);
             if (_dec == IntPtr.Zero)
                 throw new ApplicationException("FDK aacDecoder_Open failed");
@@ -103,17 +105,12 @@ namespace cctv7.codes.RTSP
                     throw new ApplicationException($"aacDecoder_Fill failed: {err}");
                 }
 
-                // Get real stream info from decoder
-                var info = aacDecoder_GetStreamInfo(_dec);
-                int samplesPerFrame = info.frameSize;
-                int channels = info.numChannels;
-
-                // Allocate buffer for PCM
-                int pcmSamples = samplesPerFrame * channels;
-                short[] pcm = new short[pcmSamples];
+                // Allocate buffer for PCM, room for the largest frame (2048 samples, 8 channels):
+                // the stream info is known only once a frame is decoded
+                short[] pcm = new short[2048 * 8];
 
                 // Decode frame
-                err = aacDecoder_DecodeFrame(_dec, pcm, pcmSamples, 0);
+                err = aacDecoder_DecodeFrame(_dec, pcm, pcm.Length, 0);
 
                 // Callers must handle null as "no audio yet", not as a failure.
                 if (err == AAC_DEC_NOT_ENOUGH_BITS)
@@ -127,8 +124,13 @@ namespace cctv7.codes.RTSP
                     throw new ApplicationException($"aacDecoder_DecodeFrame failed: {err}");
                 }
 
+                // Get real stream info from decoder
+                var info = Marshal.PtrToStructure<StreamInfo>(aacDecoder_GetStreamInfo(_dec));
+                int samplesPerFrame = info.frameSize;
+                int channels = info.numChannels;
+
                 // Convert short[] to byte[]
-                var outBytes = new byte[pcm.Length * AAC_PCM_BYTES];
+                var outBytes = new byte[samplesPerFrame * channels * AAC_PCM_BYTES];
                 // BlockCopy copies raw memory, so each 16-bit sample comes out in the platform's
                 // byte order.
                 Buffer.BlockCopy(pcm, 0, outBytes, 0, outBytes.Length);

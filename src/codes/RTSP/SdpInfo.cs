@@ -69,8 +69,12 @@ namespace cctv7.codes.RTSP
             //          1 = Non Interleaved mode.Multiple NAL unit packets per RFC3984.
             //          2 = Interleaved mode.Multiple NAL unit packets per RFC3984 are interleaved.
 
+            // Control lines before the first m= line belong to the session, not to a media section.
+            bool media = false;
             foreach (string line in lines)
             {
+                if (line.StartsWith("m="))
+                    media = true;
                 if (line.StartsWith("server:"))
                 {
                     sdpObj.Server = line.Substring("server:".Length);
@@ -100,7 +104,7 @@ namespace cctv7.codes.RTSP
                 {
                     sdpObj.VideoCodec = "H265";
                 }
-                else if (line.StartsWith("a=fmtp:") && (line.Contains("profile-level-id") || line.Contains("profile-id")) && !line.Contains("config="))
+                else if (line.StartsWith("a=fmtp:") && (line.Contains("profile-level-id") || line.Contains("profile-id")) && !line.Contains("config=") && !line.StartsWith($"a=fmtp:{sdpObj.AudioPayloadType} "))
                 {
                     // e.g. a=fmtp:99 packetization-mode=1;profile-level-id=42e01f;sprop-parameter-sets=...
                     string attrVal = line.Substring(line.IndexOf(' ') + 1);
@@ -155,7 +159,7 @@ namespace cctv7.codes.RTSP
                 else if (line.StartsWith("a=rtpmap:"))
                 {
                     // e.g. a=rtpmap:96 MP4A-LATM/48000/2 OR a=rtpmap:97 MPEG4-GENERIC/12000/1
-                    var match = System.Text.RegularExpressions.Regex.Match(line, @"a=rtpmap:(\d+)\s+(PCMU|PCMA|MP4A-LATM)/(\d+)");
+                    var match = System.Text.RegularExpressions.Regex.Match(line, @"a=rtpmap:(\d+)\s+(PCMU|PCMA|MP4A-LATM|MPEG4-GENERIC)/(\d+)(?:/(\d+))?");
                     // PCMA = 8 kHz, 1 channel (a-law).
                     if (match.Success)
                     {
@@ -166,13 +170,13 @@ namespace cctv7.codes.RTSP
                         sdpObj.AudioPayloadType = payloadType;
                         sdpObj.AudioCodec = codec;
                         sdpObj.AudioSampleRate = sampleRate;
-                        // Always 1, replacing the value from m=audio. The regex ignores a trailing
-                        // channel count, so "a=rtpmap:96 MP4A-LATM/48000/2" gives payload 96, rate
-                        // 48000 and channels 1.
-                        sdpObj.AudioChannels = 1;
+                        // The trailing channel count, 1 when absent, replaces the value from m=audio,
+                        // so "a=rtpmap:96 MP4A-LATM/48000/2" gives payload 96, rate 48000 and
+                        // channels 2.
+                        sdpObj.AudioChannels = match.Groups[4].Success ? int.Parse(match.Groups[4].Value) : 1;
                     }
                 }
-                else if (line.StartsWith("a=fmtp:") && (line.Contains("profile-level-id") || line.Contains("profile-id")) && line.Contains("config=")) // Sample Doorbell: a=fmtp:97 profile-level-id=1; mode=AAC-hbr; sizelength=13; indexlength=3; indexdeltalength=3
+                else if (line.StartsWith("a=fmtp:") && (line.Contains("profile-level-id") || line.Contains("profile-id")) && (line.Contains("config=") || line.StartsWith($"a=fmtp:{sdpObj.AudioPayloadType} "))) // Sample Doorbell: a=fmtp:97 profile-level-id=1; mode=AAC-hbr; sizelength=13; indexlength=3; indexdeltalength=3
                 {
                     // e.g. a=fmtp:96 streamtype=5;profile-level-id=1;mode=AAC-hbr;sizelength=13;indexlength=3;indexdeltalength=3;config=1110fff15080804
                     // e.g a=fmtp:97 profile-level-id=0xAC;config=0270
@@ -181,9 +185,9 @@ namespace cctv7.codes.RTSP
                     // "a=fmtp:97 ..." gives 97. If TryParse fails, the value is 0.
                     bool test = int.TryParse(fmtpParts[0].Split(':')[1], out int codec_type_num);
                     sdpObj.audio_codec_type_num = codec_type_num;
-                    // Only the first space-separated token is scanned. When parameters are
-                    // separated by "; " with spaces, only the first parameter is read.
-                    var paramSplit = fmtpParts[1].Split(';');
+                    // Everything after the payload number is scanned, so parameters separated by
+                    // "; " with spaces are all read.
+                    var paramSplit = line.Substring(line.IndexOf(' ') + 1).Split(';');
 
                     foreach (string keyVal in paramSplit)
                     {
@@ -222,11 +226,11 @@ namespace cctv7.codes.RTSP
                     // control stays null until the first control line arrives. Callers must check
                     // for null when no control line appears.
                     if (sdpObj.control == null) { sdpObj.control = new List<string>(); }
-                    var Parts = line.Split(':');
 
                     // Entries keep SDP order, so the index matches the order of the media
-                    // sections.
-                    sdpObj.control.Add(Parts[1].Trim());
+                    // sections. The whole value is kept, so an absolute URL stays whole.
+                    if (media)
+                        sdpObj.control.Add(line.Substring("a=control:".Length).Trim());
                     // a=control:trackID=0
                     // a = control: trackID = 3
                     // raspberry : a=control:trackID=1 a=control:trackID=2
