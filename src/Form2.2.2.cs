@@ -130,12 +130,12 @@ namespace cctv7
                             }
                             {
 
-                                // selval is reset to empty and is not assigned anywhere in this
-                                // method, so each comparison against a picture box name depends on
-                                // that control's Name value.
+                                // selval is the name of the picture box chosen for the main
+                                // preview, read on the UI thread.
                                 selval = "";
                                 this.Invoke(new MethodInvoker(() =>
                                 {
+                                    selval = this.selectPictureBox();
 
 
                                     if (selval == customStateList[index].ApictureBox.Name)
@@ -161,13 +161,13 @@ namespace cctv7
                                         Broadcast(tempbmp, index);
                                     }
                                 }
-                                int difflimit = int.Parse(difflimittxt.Text);
+                                // An empty or non-numeric difflimit text sets no upper limit.
+                                int difflimit = int.TryParse(difflimittxt.Text, out int limit) ? limit : int.MaxValue;
                                 // Motion counts in either direction: the size of detection must
                                 // exceed sensevalue. It must also stay below the difflimit text,
-                                // which rejects oversized values. A non-numeric difflimit text
-                                // throws into the outer catch.
+                                // which rejects oversized values in either direction.
                                 if ((detection > sensevalue || detection * -1 > sensevalue)
-                                    && difflimit > detection)
+                                    && difflimit > Math.Abs(detection))
                                 {
                                     if (selval == state.ApictureBox.Name && sensedpreviewcheckbox.Checked && previewcheckMain.Checked)
                                     {

@@ -473,21 +473,24 @@ namespace cctv7
 
         private async void cameraDismissToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // contextstring is the camera last right-clicked. It must not be null here.
-            UpdateRichTextBox($"state.ApictureBox.Name : {contextstring.ApictureBox.Name} \n" +
-                              $"state.deviceindex : {contextstring.deviceindex} \n");
+            // contextstring is the camera last right-clicked. It is forgotten once dismissed, so
+            // a second dismiss without another right click does nothing.
+            CustomState dismissed = contextstring;
+            contextstring = null;
+            if (dismissed == null) return;
+            UpdateRichTextBox($"state.ApictureBox.Name : {dismissed.ApictureBox.Name} \n" +
+                              $"state.deviceindex : {dismissed.deviceindex} \n");
 
             // The video source is stopped and given two seconds before the picture box is
             // disposed, so late frames do not draw into a disposed control.
-            await disposeVideoSources(contextstring.deviceindex);
+            await disposeVideoSources(dismissed.deviceindex);
 
             await Task.Delay(2000);
 
-            CCTVLISTCOMBOBOX.Items.RemoveAt(CCTVLISTCOMBOBOX.Items.IndexOf(contextstring.ApictureBox.Name));
-            contextstring.ApictureBox.Dispose();
+            CCTVLISTCOMBOBOX.Items.RemoveAt(CCTVLISTCOMBOBOX.Items.IndexOf(dismissed.ApictureBox.Name));
+            dismissed.ApictureBox.Dispose();
 
-            // IndexOf returns -1 if the state was already removed, and RemoveAt then throws.
-            customStateList.RemoveAt(customStateList.IndexOf(contextstring));
+            customStateList.RemoveAt(customStateList.IndexOf(dismissed));
         }
 
         private async void HorizonFormtoolStripMenuItem1_Click(object sender, EventArgs e)

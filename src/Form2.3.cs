@@ -181,12 +181,15 @@ namespace cctv7
                         }
 
                         // The controls are refreshed from the device so the form shows the values
-                        // now in effect.
-                        brightness.Value = customStateList[index].VideoSource.Brightness;
-                        contrast.Value = customStateList[index].VideoSource.Contrast;
-                        orgfpstxt.Text = customStateList[index].VideoSource.VideoResolution.FrameRate.ToString();
-                        orgWidth.Text = customStateList[index].VideoSource.VideoResolution.FrameSize.Width.ToString();
-                        orgHeight.Text = customStateList[index].VideoSource.VideoResolution.FrameSize.Height.ToString();
+                        // now in effect, on the UI thread that owns them.
+                        this.Invoke(new Action(() =>
+                        {
+                            brightness.Value = customStateList[index].VideoSource.Brightness;
+                            contrast.Value = customStateList[index].VideoSource.Contrast;
+                            orgfpstxt.Text = customStateList[index].VideoSource.VideoResolution.FrameRate.ToString();
+                            orgWidth.Text = customStateList[index].VideoSource.VideoResolution.FrameSize.Width.ToString();
+                            orgHeight.Text = customStateList[index].VideoSource.VideoResolution.FrameSize.Height.ToString();
+                        }));
                         customStateList[index].drawed = false;
                         customStateList[index].wishfpscnt = 0;
                         customStateList[index].wishfps = 0;
@@ -327,11 +330,14 @@ namespace cctv7
 
                                 // BeginInvoke only posts the update and does not wait, so the box
                                 // may change after this handler moves on.
+                                // The replaced picture and the drawn copy are released there.
                                 customStateList[index].ApictureBox.BeginInvoke(() =>
                                 {
+                                    Image shown = customStateList[index].ApictureBox.Image;
                                     customStateList[index].ApictureBox.Image = null;
                                     customStateList[index].ApictureBox.Image = (Image)DrawTextToFit(tempbmp, detectiontemp, customStateList[index].ApictureBox.Size);
-
+                                    shown?.Dispose();
+                                    tempbmp.Dispose();
 
                                 });
 
@@ -339,7 +345,8 @@ namespace cctv7
                             catch (Exception ed)
                             { Debug.WriteLine(ed.Message); }
 
-                            Task.Delay(checkdelay);
+                            tempbmp2.Dispose();
+                            await Task.Delay(checkdelay);
                         }
 
                     }
@@ -532,22 +539,28 @@ namespace cctv7
 
 
 
+                                    // The detectors are done with the clean copy; the replaced
+                                    // picture and the drawn copy are released on the UI thread.
+                                    tempbmp2.Dispose();
                                     customStateList[index].ApictureBox.BeginInvoke(() =>
                                     {
+                                        Image shown = customStateList[index].ApictureBox.Image;
                                         customStateList[index].ApictureBox.Image = null;
                                         customStateList[index].ApictureBox.Image = (Image)DrawTextToFit(tempbmp, detectionstring, customStateList[index].ApictureBox.Size);
+                                        shown?.Dispose();
+                                        tempbmp.Dispose();
                                         customStateList[index].fps = 0;
 
                                     });
                                 }
 
-                                else { customStateList[index].ApictureBox.BeginInvoke(() => customStateList[index].ApictureBox.Image = null); }
+                                else { customStateList[index].ApictureBox.BeginInvoke(() => { Image shown = customStateList[index].ApictureBox.Image; customStateList[index].ApictureBox.Image = null; shown?.Dispose(); }); }
                                 
                             }
                             catch (Exception ed)
                             { Debug.WriteLine(ed.Message); }
 
-                            Task.Delay(checkdelay);
+                            await Task.Delay(checkdelay);
                         }
 
                     }
@@ -573,10 +586,13 @@ namespace cctv7
                                 if (savepicturecheck.Checked)
                                     for (int j = 0; j < tt.Length; j++)
                                     {
-                                        // A fresh clone is made for each destination and disposed
+                                        // A fresh clone is made for each destination, on the UI
+                                        // thread that sets and releases the box image, and disposed
                                         // after SavePicture is awaited, so SavePicture must be
-                                        // finished with the bitmap when it returns.
-                                        var bmp = (Bitmap)customStateList[index].ApictureBox.Image.Clone();
+                                        // finished with the bitmap when it returns. A cleared box
+                                        // has nothing to save.
+                                        var bmp = (Bitmap)customStateList[index].ApictureBox.Invoke(new Func<Image>(() => (Image)customStateList[index].ApictureBox.Image?.Clone()));
+                                        if (bmp == null) break;
                                         // A dated subfolder is added per destination. The file
                                         // name joins the camera index, the three delay fields, the
                                         // location and a timestamp down to milliseconds.
@@ -635,7 +651,7 @@ namespace cctv7
 
                                                             var sendTarget = tt[j].ToString();
                                                             DetectFace2((Bitmap)bmp).ContinueWith(task => { 
-                                                            SendPicture((Bitmap)task.Result, (index).ToString() + settingmillsectxt.Text, Convert.ToInt32(settingmillsectxt.Text), sendTarget);
+                                                            SendPicture((Bitmap)task.Result, (index).ToString() + settingmillsectxt.Text, Convert.ToInt32(settingmillsectxt.Text), sendTarget).ContinueWith(sent => task.Result.Dispose());
                                                             }); await SavePicture(@"imagedetect" + "\\", index.ToString() + " " + addhourtextbox.Text + addmintextbox.Text + localdelaytextbox.Text + customStateList[index].location+" " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + "face_detected.bmp", (Bitmap)bmp);
                                                         }
                                                         else
@@ -646,9 +662,10 @@ namespace cctv7
                                                         }
 
                                         }
+                                                    // Each destination's clone is released once it is sent.
+                                                    bmp?.Dispose();
 
                                     }
-                                                bmp?.Dispose();
                                             }
                                             catch (Exception ce) { Debug.WriteLine(ce.StackTrace + " " + ce.Message); }
 

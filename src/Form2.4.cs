@@ -105,13 +105,11 @@ namespace cctv7
                     this.Broadcast(tempbmp, index);
                 }
 
-                // Text that is not a number throws here, and the catch ends this frame after any
-                // broadcast has already been sent.
-                int diffValue = int.Parse(this.difflimittxt.Text);
-                // Only the size of detection has to exceed sensevalue, while the upper limit
-                // checks the signed value. With sensevalue 5 and difflimit 50, 12 and -12 pass, 60
-                // fails, and -60 passes.
-                if ((detection > this.sensevalue || -1 * detection > this.sensevalue) && diffValue > detection)
+                // Text that is not a number sets no upper limit.
+                int diffValue = int.TryParse(this.difflimittxt.Text, out int limit) ? limit : int.MaxValue;
+                // The size of detection has to exceed sensevalue and stay below the upper limit.
+                // With sensevalue 5 and difflimit 50, 12 and -12 pass, 60 and -60 fail.
+                if ((detection > this.sensevalue || -1 * detection > this.sensevalue) && diffValue > Math.Abs(detection))
                 {
                     if (selval == state.ApictureBox.Name && this.sensedpreviewcheckbox.Checked == true && this.previewcheckMain.Checked == true)
                     {//동작감지일때

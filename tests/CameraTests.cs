@@ -191,6 +191,11 @@ namespace cctv7.Tests
             Deliver(state, Frame("cam2_still", 0));
             Deliver(state, Frame("cam2_still", 0));
             Assert.NotNull(Tile(state));
+            // The next frame clears the tile and releases the picture it held.
+            Image drawn = Ui.Run(() => Ui.Get<PictureBox>(state, "ApictureBox").Image);
+            Deliver(state, Frame("cam2_still", 0));
+            Assert.Throws<ArgumentException>(() => drawn.Width);
+            Ui.Set(state, "fps", 0);
 
             Check("fpssettingcheck", true);
             Ui.Run(() => Control<TextBox>("fpscounttxt").Text = "1");

@@ -64,6 +64,12 @@ namespace cctv7.Tests
             Assert.False(Source.IsRunning);
             Assert.True(tile.IsDisposed);
             Assert.Equal(0, Ui.Run(() => Control<ComboBox>("CCTVLISTCOMBOBOX").Items.Count));
+
+            // The dismissed camera is forgotten: a second dismiss without another right click
+            // does nothing (before, it removed index -1 and threw).
+            Ui.Raise(form2, "cameraDismissToolStripMenuItem_Click");
+            System.Threading.Thread.Sleep(500);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Ui.Text(form2), "state.deviceindex"));
         }
 
         [Fact]
