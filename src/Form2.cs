@@ -441,7 +441,7 @@ namespace cctv7
             }
             listeningporttxt.Text = "8888";
 
-            if (emailtxt.Text != null)
+            if (emailtxt.Text != "")
             {
                 using WebClient wc = new WebClient();
                 string result = wc.DownloadString("http://bravito.com/ip/index.php?email=" + Uri.EscapeDataString(emailtxt.Text) + "&port=" + listeningporttxt.Text + "&side=server");

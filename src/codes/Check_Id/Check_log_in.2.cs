@@ -39,7 +39,7 @@ namespace cctv7.codes.Check_Id
                     }
                 }
 
-                if (forminstance2.emailtxt.Text != null)
+                if (forminstance2.emailtxt.Text != "")
                 {
                     string email = forminstance2.emailtxt.Text;
                     using (HttpClient client = new HttpClient())
@@ -48,8 +48,10 @@ namespace cctv7.codes.Check_Id
                         string result = await client.GetStringAsync(apiUrl);
                         string ipString = result.Split(':')[1].Trim();
                         forminstance2.realipaddrtxt.Text = ipString;
-                        bool auto_connect = true;
-                        bool master_connect = true;
+                        // The saved choices are kept; a new file starts with both on.
+                        string[] saved = File.Exists(filePath) ? File.ReadAllText(filePath).Split(',') : new string[0];
+                        bool auto_connect = saved.Length > 2 ? bool.Parse(saved[2]) : true;
+                        bool master_connect = saved.Length > 3 ? bool.Parse(saved[3]) : true;
                         string contents = $"{forminstance2.emailtxt.Text},{forminstance2.cellltextBox11.Text},{auto_connect},{master_connect}";
 
                         try

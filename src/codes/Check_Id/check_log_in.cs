@@ -47,7 +47,7 @@ namespace cctv7.codes.Check_Id
                 }
 
                 // 이메일 텍스트 박스에 텍스트가 있는지 확인
-                if (forminstance2.email_textBox1.Text != null)
+                if (forminstance2.email_textBox1.Text != "")
                 {
                     using (HttpClient client = new HttpClient())
                     {

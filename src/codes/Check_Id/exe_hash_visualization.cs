@@ -147,7 +147,9 @@ namespace cctv7.codes.Check_Id
                     }
                 }
             }
-            return (Bitmap)bitmap.Clone();
+            Bitmap copy = (Bitmap)bitmap.Clone();
+            bitmap.Dispose();
+            return copy;
         }
 
 
@@ -231,13 +233,14 @@ namespace cctv7.codes.Check_Id
                             {
                                 hashBytes = sha256.ComputeHash(blockData);
                             }
-                            blockHashes.Add(hashBytes.ToString());
+                            blockHashes.Add(BitConverter.ToString(hashBytes));
                             // The cell colour comes only from the first three bytes of that
                             // block's digest.
                             Color blockColor = Color.FromArgb(hashBytes[0], hashBytes[1], hashBytes[2]);
 
                             // 해당 블록을 비트맵에 그리기
-                            graphics.FillRectangle(new SolidBrush(blockColor), x * cellSize, y * cellSize, cellSize, cellSize);
+                            using (Brush blockBrush = new SolidBrush(blockColor))
+                                graphics.FillRectangle(blockBrush, x * cellSize, y * cellSize, cellSize, cellSize);
 
                             blockCount++;
                         }

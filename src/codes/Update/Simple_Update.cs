@@ -74,6 +74,8 @@ namespace cctv7.codes.Update
                     catch (Exception ex)
                     {
                         forminstance.errorlog(ex.Message);
+                        // A partial file would be taken as downloaded on the next run.
+                        File.Delete(fullPath);
                     }
                 }
                 else
@@ -108,6 +110,8 @@ namespace cctv7.codes.Update
                     catch (Exception ex)
                     {
                         forminstance.errorlog(ex.Message);
+                        // A partial file would be taken as downloaded on the next run.
+                        File.Delete(fullPath);
                     }
 
                 }
@@ -148,7 +152,9 @@ namespace cctv7.codes.Update
                         }
                         catch (Exception ex)
                         {
+                            // A failed write ends the download as a failure.
                             forminstance.errorlog(ex.Message); ;
+                            throw;
                         }
                     }
 
