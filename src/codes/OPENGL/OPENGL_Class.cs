@@ -48,8 +48,8 @@ namespace cctv7.codes.OPENGL
                 GL.glTexParameteri(GL.GL_TEXTURE_2D, GL.GL_TEXTURE_MAG_FILTER, GL.GL_LINEAR);
 
                 // Format32bppArgb is stored in memory as B, G, R, A bytes on little-endian
-                // Windows, which is why the source format is GL_BGRA.
-                GL.glTexImage2D(GL.GL_TEXTURE_2D, 0, GL.GL_BGRA, _bitmap.Width, _bitmap.Height, 0, GL.GL_BGRA, GL.GL_UNSIGNED_BYTE, bmpData.Scan0);
+                // Windows, which is why the source format is GL_BGRA; the texture keeps RGBA.
+                GL.glTexImage2D(GL.GL_TEXTURE_2D, 0, GL.GL_RGBA, _bitmap.Width, _bitmap.Height, 0, GL.GL_BGRA, GL.GL_UNSIGNED_BYTE, bmpData.Scan0);
 
 
                 // 언락
@@ -83,7 +83,8 @@ namespace cctv7.codes.OPENGL
                 using (var g2 = Graphics.FromImage(_bitmap))
                 {
                     g2.Clear(Color.Transparent);
-                    g2.DrawString(text, font, new SolidBrush(color2), 0, 0);
+                    using (var brush = new SolidBrush(color2))
+                        g2.DrawString(text, font, brush, 0, 0);
                 }
                 // The lock is released only inside the queued delegate, so Scan0 stays pinned
                 // until the form's thread has uploaded the pixels.
@@ -99,10 +100,10 @@ namespace cctv7.codes.OPENGL
                 forminstance.BeginInvoke((System.Action)(() =>
                 {
                     // -1 skips the ActiveTexture call and binds on whatever texture unit is
-                    // currently active.
+                    // currently active; any other index selects texture unit _index.
                     if (_index != -1)
                     {
-                        GL.ActiveTexture(textureId_fps);
+                        GL.ActiveTexture(GL.GL_TEXTURE0 + _index);
                     }
                     GL.glBindTexture(GL.GL_TEXTURE_2D, textureId_fps);
                     GL.glTexSubImage2D(GL.GL_TEXTURE_2D, 0, 0, 0, _bitmap.Width, _bitmap.Height,
@@ -398,24 +399,24 @@ void main() {
 in vec2 TexCoord;
 out vec4 FragColor;
 
-# CCTV 텍스처 여러 개 선언
+// CCTV 텍스처 여러 개 선언
 uniform sampler2D texCCTV0;
 uniform sampler2D texCCTV1;
 uniform sampler2D texCCTV2;
 uniform sampler2D texCCTV3;
 
 void main() {
-    # 각 텍스처에서 샘플링
+    // 각 텍스처에서 샘플링
     vec4 c0 = texture(texCCTV0, TexCoord);
     vec4 c1 = texture(texCCTV1, TexCoord);
     vec4 c2 = texture(texCCTV2, TexCoord);
     vec4 c3 = texture(texCCTV3, TexCoord);
 
-    # 간단한 합성 예시: 평균값
+    // 간단한 합성 예시: 평균값
     FragColor = (c0 + c1 + c2 + c3) / 4.0;
 
-    # 또는 특정 CCTV만 선택해서 출력할 수도 있음
-    # FragColor = c0;
+    // 또는 특정 CCTV만 선택해서 출력할 수도 있음
+    // FragColor = c0;
 }
 ";
 

@@ -179,6 +179,8 @@ namespace cctv7.codes.onvif
 
         public void onvif_on_progress()
         {
+            // The timer of an earlier call that failed is stopped first.
+            StopProgressAnimation();
             progressTimer = new System.Windows.Forms.Timer();
             progressTimer.Interval = 500;
             progressTimer.Tick += ProgressTimer_Tick;
@@ -300,7 +302,8 @@ namespace cctv7.codes.onvif
                         
                         // Profiles are walked in parsed order. The first stream request without
                         // "200" and "OK" returns false, and URIs already added stay in
-                        // rtsp_full_address_list.
+                        // rtsp_full_address_list until the next call clears it.
+                        rtsp_full_address_list.Clear();
                         foreach (var profile in onvif_list_profiles)
                         {
 
@@ -528,9 +531,7 @@ $@"<?xml version=""1.0"" encoding=""utf-8""?>
     <wsse:Security>
       <wsse:UsernameToken>
         <wsse:Username>{username}</wsse:Username>
-        <wsse:Password Type=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText"">
-          {password}
-        </wsse:Password>
+        <wsse:Password Type=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText"">{password}</wsse:Password>
       </wsse:UsernameToken>
     </wsse:Security>
   </s:Header>
@@ -682,9 +683,7 @@ $@"<?xml version=""1.0"" encoding=""utf-8""?>
     <wsse:Security>
       <wsse:UsernameToken>
         <wsse:Username>{username}</wsse:Username>
-        <wsse:Password Type=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText"">
-          {password}
-        </wsse:Password>
+        <wsse:Password Type=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText"">{password}</wsse:Password>
       </wsse:UsernameToken>
     </wsse:Security>
   </s:Header>
@@ -1038,7 +1037,7 @@ $@"<?xml version=""1.0"" encoding=""utf-8""?>
             string nonce = Convert.ToBase64String(nonceBytes);
 
             // 2) Created(UTC) → ISO8601
-            string created = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string created = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
             // 반드시 UTC 시간( "Z" )임을 명시적으로 표시
 
             // 3) SHA1 해시 계산 input = Nonce + Created + Password
@@ -1211,7 +1210,7 @@ layout(local_size_x = 16, local_size_y = 16) in;
 
 layout(binding = 0) uniform sampler2D texA;
 layout(binding = 1) uniform sampler2D texB;
-layout(binding = 2, rgba32f) uniform writeonly image2D overlayTex;
+layout(binding = 2, rgba8) uniform writeonly image2D overlayTex;
 
 layout(std430, binding = 3) buffer Counters {
     uint redDotCount;
@@ -1298,7 +1297,7 @@ layout(local_size_x = 16, local_size_y = 16) in;
 
 layout(binding = 0) uniform sampler2D texA;
 layout(binding = 1) uniform sampler2D texB;
-layout(binding = 2, rgba32f) uniform writeonly image2D overlayTex;
+layout(binding = 2, rgba8) uniform writeonly image2D overlayTex;
 
 layout(std430, binding = 3) buffer Counters
 {
@@ -1480,17 +1479,24 @@ void main() {
                 uint id_ovray = conn.textureId_diff_overray;
                 conn.different = 0;
 
-                GL.glBindImageTexture(0, id_a, 0, false, 0, GL.READ_ONLY, GL.RGBA8);
-                GL.glBindImageTexture(1, id_b, 0, false, 0, GL.READ_ONLY, GL.RGBA8);
+                // texA and texB are samplers, read from texture units 0 and 1.
+                GL.ActiveTexture(GL.GL_TEXTURE0);
+                GL.glBindTexture(GL.GL_TEXTURE_2D, id_a);
+                GL.ActiveTexture(GL.GL_TEXTURE0 + 1);
+                GL.glBindTexture(GL.GL_TEXTURE_2D, id_b);
                 GL.glBindImageTexture(2, id_ovray, 0, false, 0, GL.WRITE_ONLY, GL.RGBA8);
                 
 
                 GL.glBindBufferBase(GL.SHADER_STORAGE_BUFFER, 3, conn.ssbo);
 
                 // Reallocates the counter storage at 12 bytes, the size of the shader's three-uint
-                // Counters block. A change to that block needs this size and the readback changed
-                // with it.
-                GL.BufferData(GL.SHADER_STORAGE_BUFFER, 12, IntPtr.Zero, 0x88EA);
+                // Counters block, zeroed for the shader's atomicAdd. A change to that block needs
+                // this size and the readback changed with it.
+                unsafe
+                {
+                    uint* zero = stackalloc uint[3] { 0, 0, 0 };
+                    GL.BufferData(GL.SHADER_STORAGE_BUFFER, 12, (IntPtr)zero, 0x88EA);
+                }
                 GL.glUniform1f(GL.GetUniformLocation(conn.program, "threshold_min"), different_wish_min);
                 GL.glUniform1f(GL.GetUniformLocation(conn.program, "threshold_max"), different_wish_max);
 
@@ -1613,14 +1619,15 @@ void main() {
             {
                 g.Clear(Color.Transparent);
 
-                g.DrawString(_datatext, _datatext_font, new SolidBrush(_color), 0, 10);
+                using var brush = new SolidBrush(_color);
+                g.DrawString(_datatext, _datatext_font, brush, 0, 10);
 
                 if (find_greenorange)
                 {
-                    g.DrawString(forminstance.onpaint_fps.ToString(), _datatext_font_fps, new SolidBrush(_color), 0, height-30);
+                    g.DrawString(forminstance.onpaint_fps.ToString(), _datatext_font_fps, brush, 0, height-30);
                 }
                 
-                Pen pen = new Pen(Color.Lime, 1); // 초록색 Pen
+                using Pen pen = new Pen(Color.Lime, 1); // 초록색 Pen
 
                 int midY = height / 2;
 
