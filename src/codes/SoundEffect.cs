@@ -104,9 +104,9 @@ public class SoundEffect
                     // Wraps back to the first file after the last, so repeated calls cycle through
                     // the folder.
                     if (Sequentialcnt > Sequentialcnttotal) Sequentialcnt = 0;
-                    // Any path containing "wav" is opened as WAV; everything else is decoded as
-                    // MP3.
-                    soundPlayer2 = reader(new MemoryStream(File.ReadAllBytes(wavFiles[i][Sequentialcnt])), wavFiles[i][Sequentialcnt].ToString().Contains("wav") ? true : false);
+                    // A file with the .wav extension is opened as WAV; everything else is decoded
+                    // as MP3.
+                    soundPlayer2 = reader(new MemoryStream(File.ReadAllBytes(wavFiles[i][Sequentialcnt])), Path.GetExtension(wavFiles[i][Sequentialcnt]).Equals(".wav", StringComparison.OrdinalIgnoreCase) ? true : false);
 
                     soundPlayer2.Play();
 
@@ -136,9 +136,9 @@ public class SoundEffect
 
     public void systemprepared()
     {
-        // Only the newest cue should be heard, so the one already playing is stopped before it is
-        // replaced.
-        if (soundPlayer3 != null) soundPlayer3.Stop();
+        // Only the newest cue should be heard, so the one already playing is stopped and released
+        // before it is replaced.
+        if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
         soundPlayer3 = reader(new MemoryStream(Resource1.sysprepare), false);
         // Play is started off the calling thread; the lambda reads the field when it runs, so a
         // quicker later call may have replaced it by then.
@@ -150,7 +150,7 @@ public class SoundEffect
 
     public void sensed()
     {
-        if (soundPlayer3 != null) soundPlayer3.Stop();
+        if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
         soundPlayer3 = reader(new MemoryStream(Resource1.enemy), false);
         Task.Run(() =>
         {
@@ -238,20 +238,21 @@ public class SoundEffect
 
     /// <summary>
     /// Clears the busy flag first so a new beep can start even if the player is already gone.
+    /// The player that stopped is released; a newer cue may already stand in soundPlayer3.
     /// </summary>
     private void processnull3(object? sender, StoppedEventArgs e)
     {
         isplaying = false;
-        if (soundPlayer3 == null) return;
-            soundPlayer3.PlaybackStopped -= processnull3;
-            soundPlayer3.Stop();
-            soundPlayer3.Dispose();
-            soundPlayer3 = null;
+        if (sender is not WaveOutEvent stopped) return;
+            stopped.PlaybackStopped -= processnull3;
+            stopped.Stop();
+            stopped.Dispose();
+            if (soundPlayer3 == stopped) soundPlayer3 = null;
     }
 
     public void yescm()
     {
-        if (soundPlayer3 != null) soundPlayer3.Stop();
+        if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
         soundPlayer3 = reader(new MemoryStream(Resource1.yes), false);
         Task.Run(() =>
         {
@@ -261,7 +262,7 @@ public class SoundEffect
 
         public void reset()
         {
-            if (soundPlayer3 != null) soundPlayer3.Stop();
+            if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
             soundPlayer3 = reader(new MemoryStream(Resource1.reset), false);
             Task.Run(() =>
             {
@@ -270,7 +271,7 @@ public class SoundEffect
         }
     public void operationsuccess()
     {
-        if (soundPlayer3 != null) soundPlayer3.Stop();
+        if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
         soundPlayer3 = reader(new MemoryStream(Resource1.successed), false);
         Task.Run(() =>
         {
@@ -318,7 +319,7 @@ public class SoundEffect
         // its sequence.
         index = r.Next(0, memoryresource.Count);
 
-        if (soundPlayer3 != null) soundPlayer3.Stop();
+        if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
         soundPlayer3 = reader(memoryresource[index], false);
         forminstance.errorlog(sound[index]);
         Task.Run(() =>
@@ -351,6 +352,7 @@ public class SoundEffect
             else
             {
                 forminstance.errorlog("soundset 폴더가 없습니다.");
+                if (wavFiles == null) return false;
             }
             int totalCount = 0;
             if (wavFiles != null)
