@@ -487,6 +487,8 @@ namespace cctv7
 
             await Task.Delay(2000);
 
+            // A dismiss chosen again on the same tile meanwhile finds it already removed.
+            if (!customStateList.Contains(dismissed)) return;
             CCTVLISTCOMBOBOX.Items.RemoveAt(CCTVLISTCOMBOBOX.Items.IndexOf(dismissed.ApictureBox.Name));
             dismissed.ApictureBox.Dispose();
 
