@@ -195,6 +195,12 @@ namespace cctv7.Tests
             Image drawn = Ui.Run(() => Ui.Get<PictureBox>(state, "ApictureBox").Image);
             Deliver(state, Frame("cam2_still", 0));
             Assert.Throws<ArgumentException>(() => drawn.Width);
+            // With saving on, a frame that leaves the tile cleared has nothing to save.
+            Check("settingcheck", true);
+            Check("sensorcheck", true);
+            Check("savepicturecheck", true);
+            Deliver(state, Frame("cam2_still", 0));
+            Assert.Empty(Saved("rec", "*"));
             Ui.Set(state, "fps", 0);
 
             Check("fpssettingcheck", true);
