@@ -128,14 +128,23 @@ namespace cctv7.Tests
         [Fact]
         public void FramesFollowTheChosenResolutionAndFrameRate()
         {
-            object state = Ui.AddCamera(form2, 0, 0);
-            var source = Ui.Get<VideoCaptureDevice>(state, "VideoSource");
-            Assert.True(Ui.WaitFor(() => Control<TextBox>("orgWidth").Text == "160" && source.DesiredFrameRate == 10));
-            Ui.Set(form2, "selectedcameraresindex", 1);
-            Assert.True(Ui.WaitFor(() => Control<TextBox>("orgWidth").Text == "80" && Control<TextBox>("orgHeight").Text == "60"));
-            Ui.Run(() => Control<TextBox>("wishfpstxt").Text = "5");
-            Assert.True(Ui.WaitFor(() => source.DesiredFrameRate == 5));
-            Assert.Equal("30", Ui.Run(() => Control<TextBox>("orgfpstxt").Text));
+            // The device values reach the form's controls from its own thread.
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                object state = Ui.AddCamera(form2, 0, 0);
+                var source = Ui.Get<VideoCaptureDevice>(state, "VideoSource");
+                Assert.True(Ui.WaitFor(() => Control<TextBox>("orgWidth").Text == "160" && source.DesiredFrameRate == 10));
+                Ui.Set(form2, "selectedcameraresindex", 1);
+                Assert.True(Ui.WaitFor(() => Control<TextBox>("orgWidth").Text == "80" && Control<TextBox>("orgHeight").Text == "60"));
+                Ui.Run(() => Control<TextBox>("wishfpstxt").Text = "5");
+                Assert.True(Ui.WaitFor(() => source.DesiredFrameRate == 5));
+                Assert.Equal("30", Ui.Run(() => Control<TextBox>("orgfpstxt").Text));
+            }
+            finally
+            {
+                System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false;
+            }
         }
 
         [Theory]
