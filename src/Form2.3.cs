@@ -333,10 +333,7 @@ namespace cctv7
                                 // The replaced picture and the drawn copy are released there.
                                 customStateList[index].ApictureBox.BeginInvoke(() =>
                                 {
-                                    Image shown = customStateList[index].ApictureBox.Image;
-                                    customStateList[index].ApictureBox.Image = null;
-                                    customStateList[index].ApictureBox.Image = (Image)DrawTextToFit(tempbmp, detectiontemp, customStateList[index].ApictureBox.Size);
-                                    shown?.Dispose();
+                                    ShowOnTile(customStateList[index].ApictureBox, DrawTextToFit(tempbmp, detectiontemp, customStateList[index].ApictureBox.Size));
                                     tempbmp.Dispose();
 
                                 });
@@ -544,17 +541,14 @@ namespace cctv7
                                     tempbmp2.Dispose();
                                     customStateList[index].ApictureBox.BeginInvoke(() =>
                                     {
-                                        Image shown = customStateList[index].ApictureBox.Image;
-                                        customStateList[index].ApictureBox.Image = null;
-                                        customStateList[index].ApictureBox.Image = (Image)DrawTextToFit(tempbmp, detectionstring, customStateList[index].ApictureBox.Size);
-                                        shown?.Dispose();
+                                        ShowOnTile(customStateList[index].ApictureBox, DrawTextToFit(tempbmp, detectionstring, customStateList[index].ApictureBox.Size));
                                         tempbmp.Dispose();
                                         customStateList[index].fps = 0;
 
                                     });
                                 }
 
-                                else { customStateList[index].ApictureBox.BeginInvoke(() => { Image shown = customStateList[index].ApictureBox.Image; customStateList[index].ApictureBox.Image = null; shown?.Dispose(); }); }
+                                else { customStateList[index].ApictureBox.BeginInvoke(() => ShowOnTile(customStateList[index].ApictureBox, null)); }
                                 
                             }
                             catch (Exception ed)
@@ -673,12 +667,7 @@ namespace cctv7
 
                                     // The picture is taken out of the tile on the UI thread before it
                                     // is released, so the tile never paints a disposed image.
-                                    customStateList[index].ApictureBox.BeginInvoke(() =>
-                                    {
-                                        Image shown = customStateList[index].ApictureBox.Image;
-                                        customStateList[index].ApictureBox.Image = null;
-                                        shown?.Dispose();
-                                    });
+                                    customStateList[index].ApictureBox.BeginInvoke(() => ShowOnTile(customStateList[index].ApictureBox, null));
                                 }
                             }
                         }

@@ -159,6 +159,14 @@ namespace cctv7
                 graphics.DrawString(text, font, Brushes.Yellow, x, y);
         }
 
+        /// <summary>Puts the picture (or none) in the tile and releases the one it showed; UI thread only.</summary>
+        private static void ShowOnTile(PictureBox tile, Image picture)
+        {
+            Image shown = tile.Image;
+            tile.Image = picture;
+            shown?.Dispose();
+        }
+
         private Bitmap DrawTextToFit(Bitmap bitmap, string text, Size size)
         {
             Bitmap fitted = new Bitmap(bitmap, size);
