@@ -16,7 +16,7 @@ namespace cctv7
 {
     public partial class Form2 : Form, ILoggable
     {
-        private async Task luanchcctv(int deviceidx, int resolutionidx, string locationtxt, bool savebool, bool broadbool)
+        private async Task launchcctv(int deviceidx, int resolutionidx, string locationtxt, bool savebool, bool broadbool)
         {
             // Create a new instance of CustomState with the appropriate properties
             MotionDetector tempdetector = new MotionDetector(

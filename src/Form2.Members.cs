@@ -243,7 +243,7 @@ namespace cctv7
             });
         }
 
-        private void portpermision(string port)
+        private void portpermission(string port)
         {
             try
             {

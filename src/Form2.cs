@@ -84,14 +84,14 @@ namespace cctv7
         private void corealabel_Click(object sender, EventArgs e)
         {
             string url = "http://www.bravito.com/index.php?ct=bankinfo";
-            LinkLuancher(url);
+            LinkLauncher(url);
         }
 
-        private void LinkLuancher(string temp)
+        private void LinkLauncher(string url)
         {
             try
             {
-                Process.Start(new ProcessStartInfo(temp) { UseShellExecute = true });
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -126,7 +126,7 @@ namespace cctv7
             }
         }
 
-        private bool Upgraderoutine(string progname, bool soundset, string currentlocation2)
+        private bool Upgraderoutine(string progname, bool helperprogram, string currentlocation2)
         {
             WebClient wc = new WebClient();
             string result = "";
@@ -140,7 +140,7 @@ namespace cctv7
 
                 DateTime dateTime = DateTime.ParseExact(decodedText, "yyyyMMdd", null);
                 string currentFilePath = executablePathlocal;
-                if (soundset == true) currentFilePath = executablePathlocal + "\\" + progname + ".exe";
+                if (helperprogram == true) currentFilePath = executablePathlocal + "\\" + progname + ".exe";
                 FileInfo fileInfo = new FileInfo(currentFilePath);
                 String currentdate = fileInfo.CreationTime.ToString("yyyyMMdd");
 
@@ -198,7 +198,7 @@ namespace cctv7
                             }
                             finally
                             {
-                                if (soundset == false)
+                                if (helperprogram == false)
                                 {
                                     Environment.Exit(0);
                                 }
@@ -229,12 +229,12 @@ namespace cctv7
         public async void SetAutoLogin(string usernameno, string cctvautostartno, int del)
         {
             var filePath2 = executablePathlocal + "\\autofix001";
-            String form2Path = executablePathlocal + "\\registset.exe";
+            String registsetPath = executablePathlocal + "\\registset.exe";
 
             Process currentProcess = Process.GetCurrentProcess();
             string exefilename = currentProcess.MainModule.FileName;
 
-            if (!System.IO.File.Exists(form2Path))
+            if (!System.IO.File.Exists(registsetPath))
             {
                 try
                 {
@@ -258,7 +258,7 @@ namespace cctv7
                     {
                         // Runs the script with elevated privileges (UAC prompt)
                         ProcessStartInfo psi = new ProcessStartInfo();
-                        psi.FileName = form2Path;
+                        psi.FileName = registsetPath;
                         psi.Arguments = $"\"localmachine\" \"SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon\" \"set\" " +
                         $"\"AutoAdminLogon\" \"0\" " +
                         $"\"DefaultUsername\" \"\" " +
@@ -274,7 +274,7 @@ namespace cctv7
                     {
                         // Runs the script with elevated privileges (UAC prompt)
                         ProcessStartInfo psi = new ProcessStartInfo();
-                        psi.FileName = form2Path;
+                        psi.FileName = registsetPath;
                         psi.Arguments = "\"localmachine\" \"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run\" \"del\" \"cctvautostart\" \"0\"";
                         psi.Verb = "runas";
                         psi.UseShellExecute = true;
@@ -344,7 +344,7 @@ namespace cctv7
                                     {
                                         // Runs the script with elevated privileges (UAC prompt)
                                         ProcessStartInfo psi = new ProcessStartInfo();
-                                        psi.FileName = form2Path;
+                                        psi.FileName = registsetPath;
                                         psi.Arguments = $"\"localmachine\" \"SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon\" \"set\" " +
                                         $"\"AutoAdminLogon\" \"1\" " +
                                         $"\"DefaultUsername\" \"{EscapeArgument(username)}\" " +
@@ -360,7 +360,7 @@ namespace cctv7
                                     {
                                         // Runs the script with elevated privileges (UAC prompt)
                                         ProcessStartInfo psi = new ProcessStartInfo();
-                                        psi.FileName = form2Path;
+                                        psi.FileName = registsetPath;
                                         psi.Arguments = "\"localmachine\" \"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run\" \"set\" \"cctvautostart\" \"" + exefilename + "\"";
                                         psi.Verb = "runas";
                                         psi.UseShellExecute = true;
@@ -387,9 +387,9 @@ namespace cctv7
 
         private async void restoreautobtn_Click(object sender, EventArgs e)
         {
-            String form2Path = executablePathlocal + "\\cctvautologin.exe";
+            String autologinPath = executablePathlocal + "\\cctvautologin.exe";
 
-            if (!System.IO.File.Exists(form2Path))
+            if (!System.IO.File.Exists(autologinPath))
             {
                 try
                 {
@@ -402,7 +402,7 @@ namespace cctv7
             }
 
             ProcessStartInfo psi = new ProcessStartInfo();
-            psi.FileName = form2Path;
+            psi.FileName = autologinPath;
             psi.Arguments = "\"removeprocess\" \"removeprocess\" \"cctvautostart\" \"2\" \"removeprocess\"";
             psi.Verb = "runas";
             psi.UseShellExecute = true;
@@ -451,7 +451,7 @@ namespace cctv7
                 var filePath = executablePathlocal + "\\config001";
                 string content = emailtxt.Text + "," + this.Location.X + "," + this.Location.Y + "," + this.Size.Width + "," + this.Size.Height;
                 System.IO.File.WriteAllText(filePath, content);
-                portpermision(listeningporttxt.Text);
+                portpermission(listeningporttxt.Text);
             }
         }
         public async void LoadSettings()
@@ -509,7 +509,7 @@ namespace cctv7
                     if (cctvdetail.Count() > 4)
                     {
                         savecctvsettingcheckBox1.Checked = true;
-                        await luanchcctv(int.Parse(cctvdetail[0]), int.Parse(cctvdetail[1]), cctvdetail[2], bool.Parse(cctvdetail[3]), bool.Parse(cctvdetail[4]));
+                        await launchcctv(int.Parse(cctvdetail[0]), int.Parse(cctvdetail[1]), cctvdetail[2], bool.Parse(cctvdetail[3]), bool.Parse(cctvdetail[4]));
                         UpdateRichTextBox($"{cnt}'s cctv connection preparing... wait 2 secconds...");
                         cnt += 1;
                         await Task.Delay(2000);
@@ -596,7 +596,7 @@ namespace cctv7
             UpdateRichTextBox(temp);
         }
 
-        private void enviromentsave(string rem)
+        private void environmentsave(string rem)
         {
             if (rem == "remove")
             {
@@ -628,7 +628,7 @@ namespace cctv7
 
         private void enviromentbtn_Click(object sender, EventArgs e)
         {
-            enviromentsave("save");
+            environmentsave("save");
         }
 
         private void difftxt_TextChanged(object sender, EventArgs e)
@@ -734,17 +734,17 @@ namespace cctv7
         {
             if (savecctvsettingcheckBox1.Checked)
             {
-                enviromentsave("save");
+                environmentsave("save");
             }
             else
             {
-                enviromentsave("remove");
+                environmentsave("remove");
             }
         }
 
         private void button2_Click_1(object sender, EventArgs e)
         {
-            portpermision("8888");
+            portpermission("8888");
         }
 
         private void startwithwincheckBox2_CheckedChanged(object sender, EventArgs e)
@@ -788,10 +788,10 @@ namespace cctv7
         }
 
         //Cam searching list add into comboBox
-        public async Task CamGetList(ComboBox kombobox)
+        public async Task CamGetList(ComboBox combobox)
         {
-            kombobox.Items.Clear();
-            if (kombobox == comboBox1)
+            combobox.Items.Clear();
+            if (combobox == comboBox1)
             {
                 FilterInfoCollection videoDevices = new FilterInfoCollection(AForge.Video.DirectShow.FilterCategory.VideoInputDevice);
                 if (videoDevices.Count == 0)
@@ -801,21 +801,21 @@ namespace cctv7
                 }
                 foreach (FilterInfo device in videoDevices)
                 {
-                    kombobox.Items.Add(device.Name);
+                    combobox.Items.Add(device.Name);
                 }
             }
         }
 
-        private void CamGetResolution(ComboBox kombobox1, ComboBox kombobox2)
+        private void CamGetResolution(ComboBox devicecombobox, ComboBox resolutioncombobox)
         {
-            if (kombobox1 == comboBox1)
+            if (devicecombobox == comboBox1)
             {
                 FilterInfoCollection videoDevices1 = new FilterInfoCollection(AForge.Video.DirectShow.FilterCategory.VideoInputDevice);
-                VideoCaptureDevice videoDevice = new VideoCaptureDevice(videoDevices1[kombobox1.SelectedIndex].MonikerString);
-                kombobox2.Items.Clear();
-                foreach (VideoCapabilities capabilty in videoDevice.VideoCapabilities)
+                VideoCaptureDevice videoDevice = new VideoCaptureDevice(videoDevices1[devicecombobox.SelectedIndex].MonikerString);
+                resolutioncombobox.Items.Clear();
+                foreach (VideoCapabilities capability in videoDevice.VideoCapabilities)
                 {
-                    kombobox2.Items.Add($"{capabilty.FrameSize.Width}x{capabilty.FrameSize.Height}");
+                    resolutioncombobox.Items.Add($"{capability.FrameSize.Width}x{capability.FrameSize.Height}");
                 }
             }
         }
@@ -839,7 +839,7 @@ namespace cctv7
                         return;
                     }
                 }
-                await luanchcctv(comboBox1.SelectedIndex, comboBox2.SelectedIndex, locationtextBox.Text, true, boadcastbool);
+                await launchcctv(comboBox1.SelectedIndex, comboBox2.SelectedIndex, locationtextBox.Text, true, boadcastbool);
                 comboBox1.SelectedIndex = -1;
                 comboBox2.SelectedIndex = -1;
                 comboBox1.Items.Clear();
