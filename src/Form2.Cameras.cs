@@ -136,12 +136,12 @@ namespace cctv7
                     }));
 
                     // There is no break here, so if names repeat, the last matching state becomes
-                    // contextstring.
+                    // contextstate.
                     foreach (var state in customStateList)
                     {
                         if (state.ApictureBox.Name == pictureBox.Name)
                         {
-                            contextstring = state;
+                            contextstate = state;
                             currentlocation = state.location;
                         }
                     }
@@ -154,7 +154,7 @@ namespace cctv7
                     contextMenuStrip1.Left = mouseScreenLocation.X;
                     contextMenuStrip1.Top = mouseScreenLocation.Y;
 
-                    UpdateRichTextBox($"{mouseScreenLocation.X},{mouseScreenLocation.Y},{contextstring}");
+                    UpdateRichTextBox($"{mouseScreenLocation.X},{mouseScreenLocation.Y},{contextstate}");
 
                 }
             }
@@ -329,15 +329,15 @@ namespace cctv7
         {
             // While not boosted, this toggles wishfpscnt between 0 and 1. A value of 1 does not
             // arm the timer2 countdown, which needs more than 1.
-            if (contextstring.wishfps == 0)
+            if (contextstate.wishfps == 0)
             {
-                if (contextstring.wishfpscnt == 1)
+                if (contextstate.wishfpscnt == 1)
                 {
-                    contextstring.wishfpscnt = 0;
+                    contextstate.wishfpscnt = 0;
                 }
-                else if (contextstring.wishfpscnt == 0)
+                else if (contextstate.wishfpscnt == 0)
                 {
-                    contextstring.wishfpscnt = 1;
+                    contextstate.wishfpscnt = 1;
                     if (!boosttimer3.Enabled)
                     {
                         boosttimer3.Interval = 1;
@@ -348,20 +348,20 @@ namespace cctv7
             else
             {
                 // Clearing both values stops the boost and any pending countdown.
-                contextstring.wishfps = 0;
-                contextstring.wishfpscnt = 0;
+                contextstate.wishfps = 0;
+                contextstate.wishfpscnt = 0;
             }
         }
 
 
         private async void testbuttonToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            changeresolution(contextstring);
+            changeresolution(contextstate);
         }
 
         private void timeLapseSetToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TLcctvtxt.Text = contextstring.ApictureBox.Name;
+            TLcctvtxt.Text = contextstate.ApictureBox.Name;
             TLcctvtxt.BackColor = System.Drawing.Color.Purple;
         }
 
@@ -402,15 +402,15 @@ namespace cctv7
         private void broadcastToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
-            if (contextstring != null)
+            if (contextstate != null)
             {
-                if (contextstring.broadcastbool)
+                if (contextstate.broadcastbool)
                 {
-                    contextstring.broadcastbool = false;
+                    contextstate.broadcastbool = false;
                 }
                 else
                 {
-                    contextstring.broadcastbool = true;
+                    contextstate.broadcastbool = true;
                 }
             }
 
@@ -424,15 +424,15 @@ namespace cctv7
 
         private void beepSetToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (contextstring != null)
+            if (contextstate != null)
             {
-                if (contextstring.beep)
+                if (contextstate.beep)
                 {
-                    contextstring.beep = false;
+                    contextstate.beep = false;
                 }
                 else
                 {
-                    contextstring.beep = true;
+                    contextstate.beep = true;
                 }
             }
 
@@ -441,15 +441,15 @@ namespace cctv7
 
         private void saveSetToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (contextstring != null)
+            if (contextstate != null)
             {
-                if (contextstring.save)
+                if (contextstate.save)
                 {
-                    contextstring.save = false;
+                    contextstate.save = false;
                 }
                 else
                 {
-                    contextstring.save = true;
+                    contextstate.save = true;
                 }
             }
 
@@ -457,26 +457,26 @@ namespace cctv7
 
         private void locationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (contextstring != null)
+            if (contextstate != null)
             {
 
 
                 // The text box value is used as is, with no check on the path.
-                contextstring.location = locationtextBox.Text;
+                contextstate.location = locationtextBox.Text;
             }
         }
 
         private async void resetCameraToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            recoveryprocess(contextstring);
+            recoveryprocess(contextstate);
         }
 
         private async void cameraDismissToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // contextstring is the camera last right-clicked. It is forgotten once dismissed, so
+            // contextstate is the camera last right-clicked. It is forgotten once dismissed, so
             // a second dismiss without another right click does nothing.
-            CustomState dismissed = contextstring;
-            contextstring = null;
+            CustomState dismissed = contextstate;
+            contextstate = null;
             if (dismissed == null) return;
             UpdateRichTextBox($"state.ApictureBox.Name : {dismissed.ApictureBox.Name} \n" +
                               $"state.deviceindex : {dismissed.deviceindex} \n");

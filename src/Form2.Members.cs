@@ -22,7 +22,7 @@ namespace cctv7
         private const uint WDA_MONITOR = 1;
 
         private List<CustomState> customStateList = new List<CustomState>();
-        private CustomState contextstring;
+        private CustomState contextstate;
         private string currentlocation;
         private string executablePathlocal;
         private int TLAIMCNT;

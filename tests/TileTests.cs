@@ -39,7 +39,7 @@ namespace cctv7.Tests
             Assert.Equal(@"rec\%share\", Ui.Get<string>(form2, "currentlocation"));
 
             Click(MouseButtons.Right);
-            Assert.Same(state, Ui.Get(form2, "contextstring"));
+            Assert.Same(state, Ui.Get(form2, "contextstate"));
             Assert.True(Ui.Run(() => Control<ContextMenuStrip>("contextMenuStrip1").Visible));
             Ui.Run(() => Control<ContextMenuStrip>("contextMenuStrip1").Close());
         }
