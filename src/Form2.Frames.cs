@@ -135,7 +135,7 @@ namespace cctv7
                     // frames under the limit. A limit of 0 turns the filter off. int.Parse
                     // throws on non-numeric text, and this code sits outside any try.
                     customStateList[index].count++;
-                    if (fpssettingcheck.Checked & !abc.checkstopwatch)
+                    if (fpssettingcheck.Checked & !frameLimit.checkstopwatch)
                     {
                         customStateList[index].timerint++;
                         if (customStateList[index].timerint == 1000)
@@ -256,13 +256,13 @@ namespace cctv7
                                         // AForge reports a fraction of the frame, so it is scaled
                                         // to percent before comparing it with the integer
                                         // threshold. Example: 0.07 becomes 7, which passes a
-                                        // threshold of 5. RBGCompare then serves as a second check
+                                        // threshold of 5. RGBCompare then serves as a second check
                                         // before motion is reported.
                                         if (detection * 100f > int.Parse(motionthresholdtxt.Text))
                                         {
                                           
-                                            var fff = customStateList[index].AmotionDetector.RBGCompare(tempbmp2);
-                                            if (fff)
+                                            var rgbchanged = customStateList[index].AmotionDetector.RGBCompare(tempbmp2);
+                                            if (rgbchanged)
                                             {
                                                 detectiontemp = "detect motion RBGCompare " + (int)(detection * 100f);
                                             }
@@ -311,8 +311,8 @@ namespace cctv7
                                         if (detection * 100f > detectionthreshold * 100f)
                                         {
 
-                                            var fff = customStateList[index].AmotionDetector.RBGCompare(tempbmp);
-                                            if (fff)
+                                            var rgbchanged = customStateList[index].AmotionDetector.RGBCompare(tempbmp);
+                                            if (rgbchanged)
                                             {
                                                 detectiontemp = "detect motion " + (int)(detection * 100f);
                                             }
@@ -465,8 +465,8 @@ namespace cctv7
                                                     if (int.Parse(updatebackgroundskiptxtbox.Text) >= (int)(detection * 100f))
                                                         customStateList[index].AforgemotionDetector.SkipIntensityUpdating=false;
 
-                                                    var fff = customStateList[index].AmotionDetector.RBGCompare(tempbmp2);
-                                                    if (fff)
+                                                    var rgbchanged = customStateList[index].AmotionDetector.RGBCompare(tempbmp2);
+                                                    if (rgbchanged)
                                                     {
                                                         detectionstring = "detect motion RBGCompare " + (int)(detection * 100f);
                                                     }
@@ -517,8 +517,8 @@ namespace cctv7
                                                 if (detection * 100f > int.Parse(motionthresholdtxt.Text))
                                                 {
 
-                                                    var fff = customStateList[index].AmotionDetector.RBGCompare(tempbmp);
-                                                    if (fff)
+                                                    var rgbchanged = customStateList[index].AmotionDetector.RGBCompare(tempbmp);
+                                                    if (rgbchanged)
                                                     {
                                                         detectionstring = "detect motion " + (int)(detection * 100f);
                                                     }
@@ -572,13 +572,13 @@ namespace cctv7
                             // The picture-box Tag holds destinations separated by '%', and at
                             // least two parts are required. Each part is used as a folder prefix
                             // for saving and as a send target.
-                            string[]? tt = customStateList[index].ApictureBox.Tag.ToString().Split('%');
+                            string[]? destinations = customStateList[index].ApictureBox.Tag.ToString().Split('%');
 
-                            if (tt is not null && tt.Length >= 2)
+                            if (destinations is not null && destinations.Length >= 2)
                             {
 
                                 if (savepicturecheck.Checked)
-                                    for (int j = 0; j < tt.Length; j++)
+                                    for (int j = 0; j < destinations.Length; j++)
                                     {
                                         // A fresh clone is made for each destination, on the UI
                                         // thread that sets and releases the box image, and disposed
@@ -590,7 +590,7 @@ namespace cctv7
                                         // A dated subfolder is added per destination. The file
                                         // name joins the camera index, the three delay fields, the
                                         // location and a timestamp down to milliseconds.
-                                        await SavePicture(tt[j] + DateTime.Now.ToString("yyyyMMdd") + "\\", index.ToString()+" "+ addhourtextbox.Text + addmintextbox.Text+ localdelaytextbox.Text + customStateList[index].location + " " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + ".bmp", (Bitmap)bmp);
+                                        await SavePicture(destinations[j] + DateTime.Now.ToString("yyyyMMdd") + "\\", index.ToString()+" "+ addhourtextbox.Text + addmintextbox.Text+ localdelaytextbox.Text + customStateList[index].location + " " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + ".bmp", bmp);
                                         bmp.Dispose();
                                     }
 
@@ -626,7 +626,7 @@ namespace cctv7
                                             try
                                             {
                                                 Bitmap bmp = null;
-                                                for (int j = 0; j < tt.Length; j++)
+                                                for (int j = 0; j < destinations.Length; j++)
                                                 {
                                                     // The clone is taken on the UI thread when called
                                                     // from elsewhere, because the box image is set
@@ -643,15 +643,15 @@ namespace cctv7
                                                         // directory.
                                                         if (drawfaceCheckbox.Checked) {
 
-                                                            var sendTarget = tt[j].ToString();
-                                                            DetectFace2((Bitmap)bmp).ContinueWith(task => { 
-                                                            SendPicture((Bitmap)task.Result, (index).ToString() + settingmillsectxt.Text, Convert.ToInt32(settingmillsectxt.Text), sendTarget).ContinueWith(sent => task.Result.Dispose());
-                                                            }); await SavePicture(@"imagedetect" + "\\", index.ToString() + " " + addhourtextbox.Text + addmintextbox.Text + localdelaytextbox.Text + customStateList[index].location+" " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + "face_detected.bmp", (Bitmap)bmp);
+                                                            var sendTarget = destinations[j];
+                                                            DetectFace2(bmp).ContinueWith(task => { 
+                                                            SendPicture(task.Result, index.ToString() + settingmillsectxt.Text, Convert.ToInt32(settingmillsectxt.Text), sendTarget).ContinueWith(sent => task.Result.Dispose());
+                                                            }); await SavePicture(@"imagedetect" + "\\", index.ToString() + " " + addhourtextbox.Text + addmintextbox.Text + localdelaytextbox.Text + customStateList[index].location+" " + DateTime.Now.ToString("yyyyMMdd__HH mm ss fff") + "face_detected.bmp", bmp);
                                                         }
                                                         else
                                                         {
                                                        
-                                                            await SendPicture((Bitmap)bmp, (index).ToString() + settingmillsectxt.Text, Convert.ToInt32(settingmillsectxt.Text), tt[j].ToString()).ConfigureAwait(false);
+                                                            await SendPicture(bmp, index.ToString() + settingmillsectxt.Text, Convert.ToInt32(settingmillsectxt.Text), destinations[j]).ConfigureAwait(false);
                                                             
                                                         }
 

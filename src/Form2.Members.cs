@@ -42,7 +42,7 @@ namespace cctv7
         private string path;
         private TcpListener server;
         private Form1 _form1;
-        private FrameLimit abc = new FrameLimit();
+        private FrameLimit frameLimit = new FrameLimit();
 
         private class FrameLimit
         {

@@ -11,7 +11,7 @@ namespace cctv7
     /// </summary>
     public class coreafactoryDetector
     {
-        // Mean RGB difference below which a frame counts as unchanged for RBGCompare.
+        // Mean RGB difference below which a frame counts as unchanged for RGBCompare.
         private const double lowRgbDifference = 2.0;
 
         private byte[] smdPrevious;
@@ -59,7 +59,7 @@ namespace cctv7
         /// <summary>
         /// False once the mean RGB difference has stayed low five frames in a row, else true.
         /// </summary>
-        public bool RBGCompare(Bitmap frame)
+        public bool RGBCompare(Bitmap frame)
         {
             byte[] rgb = Rgb(frame);
             byte[] previous = Keep(ref rgbPrevious, rgb);

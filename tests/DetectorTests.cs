@@ -39,12 +39,12 @@ namespace cctv7.Tests
         public void RgbCompareTurnsFalseAfterFiveLowFramesInARow()
         {
             var detector = new coreafactoryDetector();
-            Assert.True(detector.RBGCompare(Grey(0, 0)));
+            Assert.True(detector.RGBCompare(Grey(0, 0)));
             for (int i = 0; i < 4; i++)
-                Assert.True(detector.RBGCompare(Grey(0, 0)));
-            Assert.False(detector.RBGCompare(Grey(0, 0)));
-            Assert.True(detector.RBGCompare(Grey(200, 200)));
-            Assert.True(detector.RBGCompare(Grey(200, 200)));
+                Assert.True(detector.RGBCompare(Grey(0, 0)));
+            Assert.False(detector.RGBCompare(Grey(0, 0)));
+            Assert.True(detector.RGBCompare(Grey(200, 200)));
+            Assert.True(detector.RGBCompare(Grey(200, 200)));
         }
     }
 }
