@@ -48,9 +48,9 @@ namespace cctv7.Tests
         [Fact]
         public void SetupRepliesGiveTheInterleavedChannelsAndTheSsrc()
         {
-            SdpInfo video = SdpInfo.Setup_Parse_Video_Intereaved("RTSP/1.0 200 OK\r\nTransport: RTP/AVP/TCP;unicast;interleaved=0-1\r\n");
+            SdpInfo video = SdpInfo.Setup_Parse_Video_Interleaved("RTSP/1.0 200 OK\r\nTransport: RTP/AVP/TCP;unicast;interleaved=0-1\r\n");
             Assert.Equal((0, 1), (video.Video_rtpchannel_adder, video.Video_rtcpchannel_adder));
-            SdpInfo audio = SdpInfo.Setup_Parse_Audio_Intereaved("RTSP/1.0 200 OK\nTransport: RTP/AVP/TCP;unicast;interleaved=2-3;ssrc=1A2B3C4D\n");
+            SdpInfo audio = SdpInfo.Setup_Parse_Audio_Interleaved("RTSP/1.0 200 OK\nTransport: RTP/AVP/TCP;unicast;interleaved=2-3;ssrc=1A2B3C4D\n");
             Assert.Equal((2, 3, "1A2B3C4D"), (audio.Audio_rtpchannel_adder, audio.Audio_rtcpchannel_adder, audio.Audiossrc));
         }
 

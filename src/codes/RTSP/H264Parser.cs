@@ -176,7 +176,7 @@ namespace cctv7.codes.RTSP
             // Uses time_scale / (2 * num_units_in_tick), e.g. 50000 / 2000 = 25. The result stays
             // 0.0 when VUI timing is absent or either value is 0.
             info.FrameRate = (info.time_scale > 0 && info.num_units_in_tick > 0)
-                    ? ((info.fixed_frame_rate_flag) ? (info.time_scale / (2.0 * info.num_units_in_tick)) : (info.time_scale / (2.0 * info.num_units_in_tick)))
+                    ? info.time_scale / (2.0 * info.num_units_in_tick)
                     : 0.0;
             return info;
         }

@@ -183,7 +183,7 @@ namespace cctv7.codes.RTSP
                     var fmtpParts = line.Split(' ');
                     // The text between "a=fmtp:" and the first space is the payload number, so
                     // "a=fmtp:97 ..." gives 97. If TryParse fails, the value is 0.
-                    bool test = int.TryParse(fmtpParts[0].Split(':')[1], out int codec_type_num);
+                    int.TryParse(fmtpParts[0].Split(':')[1], out int codec_type_num);
                     sdpObj.audio_codec_type_num = codec_type_num;
                     // Everything after the payload number is scanned, so parameters separated by
                     // "; " with spaces are all read.
@@ -247,9 +247,9 @@ namespace cctv7.codes.RTSP
         /// Reads the Transport header of a SETUP reply, not an SDP body. Only the two video channel
         /// fields are set on a fresh object, which is not merged with the result of Parse.
         /// </summary>
-        public static SdpInfo Setup_Parse_Video_Intereaved(string sdpText)
+        public static SdpInfo Setup_Parse_Video_Interleaved(string sdpText)
         {
-            SdpInfo setuppObj = new SdpInfo();
+            SdpInfo setupObj = new SdpInfo();
             string[] lines = sdpText.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string line in lines)
@@ -267,14 +267,14 @@ namespace cctv7.codes.RTSP
                             // "interleaved=0-1" gives RTP channel 0 and RTCP channel 1. A value
                             // without "-" throws IndexOutOfRangeException, and a non-numeric part
                             // throws FormatException.
-                            string[] stringy = item.Split('=')[1].Split('-');
-                            setuppObj.Video_rtpchannel_adder = int.Parse(stringy[0].ToString());
-                            setuppObj.Video_rtcpchannel_adder = int.Parse(stringy[1].ToString());
+                            string[] channels = item.Split('=')[1].Split('-');
+                            setupObj.Video_rtpchannel_adder = int.Parse(channels[0]);
+                            setupObj.Video_rtcpchannel_adder = int.Parse(channels[1]);
                         }
                     }
                 }
             }
-            return setuppObj;
+            return setupObj;
         }
 
         public int Audio_rtpchannel_adder { get; set; }
@@ -284,9 +284,9 @@ namespace cctv7.codes.RTSP
         /// Same as the video variant, but it fills the audio channel pair and Audiossrc on a fresh
         /// object.
         /// </summary>
-        public static SdpInfo Setup_Parse_Audio_Intereaved(string sdpText)
+        public static SdpInfo Setup_Parse_Audio_Interleaved(string sdpText)
         {
-            SdpInfo setuppObj = new SdpInfo();
+            SdpInfo setupObj = new SdpInfo();
             string[] lines = sdpText.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string line in lines)
@@ -301,21 +301,21 @@ namespace cctv7.codes.RTSP
                         {
                             // "interleaved=2-3" gives RTP channel 2 and RTCP channel 3, under the
                             // same throw rules as the video case.
-                            string[] stringy = item.Split('=')[1].Split('-');
-                            setuppObj.Audio_rtpchannel_adder = int.Parse(stringy[0].ToString());
-                            setuppObj.Audio_rtcpchannel_adder = int.Parse(stringy[1].ToString());
+                            string[] channels = item.Split('=')[1].Split('-');
+                            setupObj.Audio_rtpchannel_adder = int.Parse(channels[0]);
+                            setupObj.Audio_rtcpchannel_adder = int.Parse(channels[1]);
                         }
                         else if (item.ToLower().Contains("ssrc"))
                         {
                             // The SSRC is kept as text exactly as sent, for example
                             // "ssrc=1A2B3C4D" gives "1A2B3C4D".
-                            setuppObj.Audiossrc = item.Split('=')[1].Trim();
+                            setupObj.Audiossrc = item.Split('=')[1].Trim();
                         }
                     }
                 }
             }
 
-            return setuppObj;
+            return setupObj;
         }
 
 
