@@ -29,7 +29,7 @@ namespace cctv7
                 AforgemotionDetector = tempdetector,
                 location = locationtxt,
                 deviceindex = deviceidx,
-                deviceResoulutionIndex = resolutionidx,
+                deviceResolutionIndex = resolutionidx,
                 drawed = false,
                 checkvideo = false,
                 beep = false,
@@ -59,13 +59,13 @@ namespace cctv7
                     // menu items.
                     lastState.ApictureBox.MouseClick += new MouseEventHandler(cctv_MouseClick);
 
-                    // deviceindex and deviceResoulutionIndex index into the device and capability
+                    // deviceindex and deviceResolutionIndex index into the device and capability
                     // lists as they are now. An out-of-range value throws here, after the state is
                     // already in customStateList and the combobox.
                     FilterInfoCollection VideoCaptureDevices = new FilterInfoCollection(FilterCategory.VideoInputDevice);
                     lastState.VideoSource = new VideoCaptureDevice(VideoCaptureDevices[lastState.deviceindex].MonikerString);
 
-                    lastState.VideoSource.VideoResolution = lastState.VideoSource.VideoCapabilities[lastState.deviceResoulutionIndex];
+                    lastState.VideoSource.VideoResolution = lastState.VideoSource.VideoCapabilities[lastState.deviceResolutionIndex];
 
                     // Keeps the largest snapshot size. The first entry seeds the choice, and a
                     // later entry replaces it if it is wider or taller. For example, 1280x720
@@ -370,13 +370,12 @@ namespace cctv7
             // Specify the path to the executable
             string executablePath = executablePathlocal + "\\cctvviewer.exe";
 
-            string arguments = System.IO.Path.GetFullPath(currentlocation); ;
+            string arguments = System.IO.Path.GetFullPath(currentlocation);
 
-            bool tempResult = false;
             // A failed Upgraderoutine call is logged, and the viewer still starts.
             try
             {
-                tempResult = Upgraderoutine("cctvviewer", true, currentlocation);
+                Upgraderoutine("cctvviewer", true, currentlocation);
             }
             catch (Exception e1)
             {
@@ -502,7 +501,7 @@ namespace cctv7
             allowClose = true;
             UnregisterHotKey(this.Handle, 1);
             
-            boadcastbool = false;
+            broadcasting = false;
 
             try
             {
@@ -568,8 +567,8 @@ namespace cctv7
             {
                 // Non-numeric text makes int.Parse throw. The error is logged and the size stays
                 // unchanged.
-                pictureBox5.Width = int.Parse(mainpicwidthtxt.Text.ToString());
-                pictureBox5.Height = int.Parse(mainpicheighttxt.Text.ToString());
+                pictureBox5.Width = int.Parse(mainpicwidthtxt.Text);
+                pictureBox5.Height = int.Parse(mainpicheighttxt.Text);
             }
             catch (Exception ex)
             {

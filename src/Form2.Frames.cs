@@ -93,7 +93,7 @@ namespace cctv7
             public float detection { get; set; }
             public string location { get; set; }
             public int deviceindex { get; set; }
-            public int deviceResoulutionIndex { get; set; }
+            public int deviceResolutionIndex { get; set; }
             public bool drawed { get; set; }
             public bool checkvideo { get; set; }
             public int checktimer { get; set; }
@@ -164,14 +164,14 @@ namespace cctv7
                     // Only one setting changes per frame: a resolution change wins, and a
                     // frame-rate change waits for a later frame whose resolution already matches.
                     // selectedcameraresindex must be a valid index into VideoCapabilities.
-                    if (customStateList[index].deviceResoulutionIndex != selectedcameraresindex || customStateList[index].VideoSource.DesiredFrameRate != wishfps)
+                    if (customStateList[index].deviceResolutionIndex != selectedcameraresindex || customStateList[index].VideoSource.DesiredFrameRate != wishfps)
                     {
 
-                        if (customStateList[index].deviceResoulutionIndex != selectedcameraresindex)
+                        if (customStateList[index].deviceResolutionIndex != selectedcameraresindex)
                         {
                             customStateList[index].VideoSource.VideoResolution = customStateList[index].VideoSource.VideoCapabilities[selectedcameraresindex];
 
-                            customStateList[index].deviceResoulutionIndex = selectedcameraresindex;
+                            customStateList[index].deviceResolutionIndex = selectedcameraresindex;
 
                         }
 
@@ -354,7 +354,7 @@ namespace cctv7
                             try
                             {
 
-                                string? selval = ""; ;
+                                string? selval = "";
                                 string detectionstring = "";
 
                                 customStateList[index].fps ++;

@@ -32,7 +32,7 @@ namespace cctv7
         private int wishfps = 10;
         private int Elapsedtime;
         private bool capture = true;
-        private bool boadcastbool;
+        private bool broadcasting;
         private int selectedcameraresindex;
         private int checkdelay;
         private float detectionthreshold;
@@ -147,7 +147,7 @@ namespace cctv7
         {
             VideoCaptureDevice source = state.VideoSource;
             await restartVideoSource(source, () => source.VideoResolution = source.VideoResolution == source.SnapshotResolution
-                ? source.VideoCapabilities[state.deviceResoulutionIndex]
+                ? source.VideoCapabilities[state.deviceResolutionIndex]
                 : source.SnapshotResolution);
             UpdateRichTextBox($"{state.ApictureBox.Name} resolution {source.VideoResolution.FrameSize.Width}x{source.VideoResolution.FrameSize.Height}");
         }
@@ -205,11 +205,11 @@ namespace cctv7
         {
             server = new TcpListener(IPAddress.Any, int.Parse(listeningporttxt.Text));
             server.Start();
-            boadcastbool = true;
+            broadcasting = true;
             UpdateRichTextBox("broadcast server listening on port " + listeningporttxt.Text);
             Task.Run(async () =>
             {
-                while (boadcastbool)
+                while (broadcasting)
                 {
                     try
                     {

@@ -100,7 +100,7 @@ namespace cctv7
                     mainpicrreload(tempbmp);
                 }
               
-                if (mstmp.Length > 100 && this.boadcastbool==true)
+                if (mstmp.Length > 100 && this.broadcasting==true)
                 {
                     this.Broadcast(tempbmp, index);
                 }

@@ -156,7 +156,7 @@ namespace cctv7
                                 // is not broadcast.
                                 if (ms.Length > 100)
                                 {
-                                    if (boadcastbool)
+                                    if (broadcasting)
                                     {
                                         Broadcast(tempbmp, index);
                                     }

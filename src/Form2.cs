@@ -42,7 +42,7 @@ namespace cctv7
         private void TLhourstxt_KeyDown(object sender, KeyEventArgs e)
         {
             //accept enter
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 if (!int.TryParse(TLhourstxt.Text, out _))
                     TLhourstxt.Text = "0";
@@ -54,7 +54,7 @@ namespace cctv7
 
         private void TLminutestxt_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 if (!int.TryParse(TLhourstxt.Text, out _))
                     TLhourstxt.Text = "0";
@@ -105,10 +105,9 @@ namespace cctv7
             string temp = getpathr("D", currentlocation);
             String temp2 = System.IO.Path.GetFullPath(temp);
 
-            bool upsuccess = false;
             try
             {
-                upsuccess = Upgraderoutine("cctvviewer", true, currentlocation);
+                Upgraderoutine("cctvviewer", true, currentlocation);
             }
             catch (Exception ex)
             {
@@ -138,7 +137,7 @@ namespace cctv7
                 string decodedText = Encoding.UTF8.GetString(decodedBytes);
                 richTextBox1.AppendText("version : " + decodedText + "\r\n");
 
-                DateTime dateTime = DateTime.ParseExact(decodedText, "yyyyMMdd", null);
+                DateTime.ParseExact(decodedText, "yyyyMMdd", null);
                 string currentFilePath = executablePathlocal;
                 if (helperprogram == true) currentFilePath = executablePathlocal + "\\" + progname + ".exe";
                 FileInfo fileInfo = new FileInfo(currentFilePath);
@@ -238,7 +237,7 @@ namespace cctv7
             {
                 try
                 {
-                    bool success = Upgraderoutine("registset", true, "");
+                    Upgraderoutine("registset", true, "");
                 }
                 catch (Exception ex)
                 {
@@ -393,7 +392,7 @@ namespace cctv7
             {
                 try
                 {
-                    bool success = Upgraderoutine("cctvautologin", true, "");
+                    Upgraderoutine("cctvautologin", true, "");
                 }
                 catch (Exception ex)
                 {
@@ -616,7 +615,7 @@ namespace cctv7
                 StringBuilder sb = new StringBuilder();
                 foreach (CustomState currentState in customStateList)
                 {
-                    sb.AppendLine($"{currentState.deviceindex},{currentState.deviceResoulutionIndex},{currentState.location},{currentState.save},{currentState.broadcastbool}:");
+                    sb.AppendLine($"{currentState.deviceindex},{currentState.deviceResolutionIndex},{currentState.location},{currentState.save},{currentState.broadcastbool}:");
                 }
                 richTextBox1.AppendText(sb.ToString());
 
@@ -839,7 +838,7 @@ namespace cctv7
                         return;
                     }
                 }
-                await launchcctv(comboBox1.SelectedIndex, comboBox2.SelectedIndex, locationtextBox.Text, true, boadcastbool);
+                await launchcctv(comboBox1.SelectedIndex, comboBox2.SelectedIndex, locationtextBox.Text, true, broadcasting);
                 comboBox1.SelectedIndex = -1;
                 comboBox2.SelectedIndex = -1;
                 comboBox1.Items.Clear();

@@ -180,7 +180,7 @@ namespace cctv7.Tests
             Assert.True(Ui.WaitFor(() => Ui.Get<CheckBox>(form2, "checksave").Checked));
             object state = Ui.Run(() => Ui.Get<IList>(form2, "customStateList").Cast<object>().Single());
             Assert.Equal(1, Ui.Get<int>(state, "deviceindex"));
-            Assert.Equal(1, Ui.Get<int>(state, "deviceResoulutionIndex"));
+            Assert.Equal(1, Ui.Get<int>(state, "deviceResolutionIndex"));
             Assert.Equal("back%up", Ui.Get<string>(state, "location"));
             Assert.False(Ui.Get<bool>(state, "save"));
             Assert.True(Ui.Get<bool>(state, "broadcastbool"));
