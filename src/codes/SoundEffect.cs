@@ -25,7 +25,7 @@ public class SoundEffect
     private WaveOutEvent _waveOut;
     private BufferedWaveProvider bufferedWaveProvider;
     private MixingSampleProvider mixer;
-    private int insturmentkindcntbefore = 0;
+    private int instrumentkindcntbefore = 0;
     private int index = 0;
     /// <summary>
     /// One buffer per camera index, created on first audio and kept for the object's life so each
@@ -85,11 +85,11 @@ public class SoundEffect
 
                 // Switching to another folder restarts its count at the first file and caches that
                 // folder's last index.
-                if (insturmentkindcntbefore != i)
+                if (instrumentkindcntbefore != i)
                 {
                     if (wavFiles == null) return;
                     Sequentialcnt = 0;
-                    insturmentkindcntbefore = i;
+                    instrumentkindcntbefore = i;
                     Sequentialcnttotal = wavFiles[i].Count() - 1;
 
                 }
@@ -106,7 +106,7 @@ public class SoundEffect
                     if (Sequentialcnt > Sequentialcnttotal) Sequentialcnt = 0;
                     // A file with the .wav extension is opened as WAV; everything else is decoded
                     // as MP3.
-                    soundPlayer2 = reader(new MemoryStream(File.ReadAllBytes(wavFiles[i][Sequentialcnt])), Path.GetExtension(wavFiles[i][Sequentialcnt]).Equals(".wav", StringComparison.OrdinalIgnoreCase) ? true : false);
+                    soundPlayer2 = CreatePlayer(new MemoryStream(File.ReadAllBytes(wavFiles[i][Sequentialcnt])), Path.GetExtension(wavFiles[i][Sequentialcnt]).Equals(".wav", StringComparison.OrdinalIgnoreCase));
 
                     soundPlayer2.Play();
 
@@ -122,10 +122,10 @@ public class SoundEffect
     }
 
 
-    private void processnull(object? sender, StoppedEventArgs e)
+    private void soundPlayer2_PlaybackStopped(object? sender, StoppedEventArgs e)
     {
             isplaying = false;
-            soundPlayer2.PlaybackStopped -= processnull;
+            soundPlayer2.PlaybackStopped -= soundPlayer2_PlaybackStopped;
             soundPlayer2.Stop();
             soundPlayer2.Dispose();
             soundPlayer2 = null;
@@ -139,7 +139,7 @@ public class SoundEffect
         // Only the newest cue should be heard, so the one already playing is stopped and released
         // before it is replaced.
         if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
-        soundPlayer3 = reader(new MemoryStream(Resource1.sysprepare), false);
+        soundPlayer3 = CreatePlayer(new MemoryStream(Resource1.sysprepare), false);
         // Play is started off the calling thread; the lambda reads the field when it runs, so a
         // quicker later call may have replaced it by then.
         Task.Run(() =>
@@ -151,7 +151,7 @@ public class SoundEffect
     public void sensed()
     {
         if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
-        soundPlayer3 = reader(new MemoryStream(Resource1.enemy), false);
+        soundPlayer3 = CreatePlayer(new MemoryStream(Resource1.enemy), false);
         Task.Run(() =>
         {
             soundPlayer3.Play();
@@ -213,19 +213,19 @@ public class SoundEffect
         ];
         if (i == -1)
         {
-            soundPlayer3 = reader(memoryresource[index], false);
+            soundPlayer3 = CreatePlayer(memoryresource[index], false);
             forminstance.errorlog(index + " " + sound[index]);
         }
         else
         {
-            soundPlayer3 = reader(memoryresource[i], false);
+            soundPlayer3 = CreatePlayer(memoryresource[i], false);
             forminstance.errorlog(i + " " + sound[i]);
 
         }
         Task.Run(() =>
         {
             isplaying = true;
-            soundPlayer3.PlaybackStopped += processnull3;
+            soundPlayer3.PlaybackStopped += soundPlayer3_PlaybackStopped;
             soundPlayer3.Play();
         });
         // index moves on after any call, so a direct pick also shifts where the next -1 call
@@ -240,11 +240,11 @@ public class SoundEffect
     /// Clears the busy flag first so a new beep can start even if the player is already gone.
     /// The player that stopped is released; a newer cue may already stand in soundPlayer3.
     /// </summary>
-    private void processnull3(object? sender, StoppedEventArgs e)
+    private void soundPlayer3_PlaybackStopped(object? sender, StoppedEventArgs e)
     {
         isplaying = false;
         if (sender is not WaveOutEvent stopped) return;
-            stopped.PlaybackStopped -= processnull3;
+            stopped.PlaybackStopped -= soundPlayer3_PlaybackStopped;
             stopped.Stop();
             stopped.Dispose();
             if (soundPlayer3 == stopped) soundPlayer3 = null;
@@ -253,7 +253,7 @@ public class SoundEffect
     public void yescm()
     {
         if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
-        soundPlayer3 = reader(new MemoryStream(Resource1.yes), false);
+        soundPlayer3 = CreatePlayer(new MemoryStream(Resource1.yes), false);
         Task.Run(() =>
         {
             soundPlayer3.Play();
@@ -263,7 +263,7 @@ public class SoundEffect
         public void reset()
         {
             if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
-            soundPlayer3 = reader(new MemoryStream(Resource1.reset), false);
+            soundPlayer3 = CreatePlayer(new MemoryStream(Resource1.reset), false);
             Task.Run(() =>
             {
                 soundPlayer3.Play();
@@ -272,7 +272,7 @@ public class SoundEffect
     public void operationsuccess()
     {
         if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
-        soundPlayer3 = reader(new MemoryStream(Resource1.successed), false);
+        soundPlayer3 = CreatePlayer(new MemoryStream(Resource1.successed), false);
         Task.Run(() =>
         {
             soundPlayer3.Play();
@@ -320,7 +320,7 @@ public class SoundEffect
         index = r.Next(0, memoryresource.Count);
 
         if (soundPlayer3 != null) { soundPlayer3.Stop(); soundPlayer3.Dispose(); }
-        soundPlayer3 = reader(memoryresource[index], false);
+        soundPlayer3 = CreatePlayer(memoryresource[index], false);
         forminstance.errorlog(sound[index]);
         Task.Run(() =>
         {
@@ -423,7 +423,7 @@ public class SoundEffect
     /// The returned player owns the open reader; disposing the player is the only cleanup done
     /// here.
     /// </summary>
-    private WaveOutEvent reader(MemoryStream memory, bool wavebool)
+    private WaveOutEvent CreatePlayer(MemoryStream memory, bool wavebool)
     {
         WaveStream waveStream;
         if (wavebool == false)
