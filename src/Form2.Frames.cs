@@ -237,7 +237,7 @@ namespace cctv7
                                         }
                                         else if (sensorcomboBox4.SelectedIndex == 2)//MAE
                                         {
-                                            detection = customStateList[index].AmotionDetector.ProcessFrameformat(tempbmp2, 1);
+                                            detection = customStateList[index].AmotionDetector.ProcessFrameMAE(tempbmp2, 1);
                                         }
                                         else if (sensorcomboBox4.SelectedIndex == 3)//affactedpixelper
                                         {
@@ -426,7 +426,7 @@ namespace cctv7
                                         }
                                         else if (sensorcomboBox4.SelectedIndex == 2)//MAE
                                         {
-                                            detection = customStateList[index].AmotionDetector.ProcessFrameformat(tempbmp2,1);
+                                            detection = customStateList[index].AmotionDetector.ProcessFrameMAE(tempbmp2,1);
                                         }
                                         else if (sensorcomboBox4.SelectedIndex == 3)//affactedpixel
                                         {

@@ -40,7 +40,7 @@ namespace cctv7
         /// <summary>
         /// Mean absolute grey difference (0-255), over every step-th pixel.
         /// </summary>
-        public float ProcessFrameformat(Bitmap frame, int step)
+        public float ProcessFrameMAE(Bitmap frame, int step)
         {
             byte[] grey = Grey(frame);
             byte[] previous = Keep(ref formatPrevious, grey);

@@ -28,11 +28,11 @@ namespace cctv7.Tests
         public void FormatIsTheMeanGreyDifferenceFromThePreviousFrame()
         {
             var detector = new coreafactoryDetector();
-            Assert.Equal(0, detector.ProcessFrameformat(Grey(0, 0, 0, 0), 1));
-            Assert.Equal(25, detector.ProcessFrameformat(Grey(100, 0, 0, 0), 1));
-            Assert.Equal(25, detector.ProcessFrameformat(Grey(0, 0, 0, 0), 1));
+            Assert.Equal(0, detector.ProcessFrameMAE(Grey(0, 0, 0, 0), 1));
+            Assert.Equal(25, detector.ProcessFrameMAE(Grey(100, 0, 0, 0), 1));
+            Assert.Equal(25, detector.ProcessFrameMAE(Grey(0, 0, 0, 0), 1));
             // Every second pixel: 100 and 0 of the two sampled.
-            Assert.Equal(50, detector.ProcessFrameformat(Grey(100, 255, 0, 255), 2));
+            Assert.Equal(50, detector.ProcessFrameMAE(Grey(100, 255, 0, 255), 2));
         }
 
         [Fact]
