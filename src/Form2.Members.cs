@@ -258,7 +258,7 @@ namespace cctv7
             }
         }
 
-        private string getpathr(string drive, string path)
+        private string getrootedpath(string drive, string path)
         {
             return Path.IsPathRooted(path) ? path : drive + ":\\" + path;
         }

@@ -102,7 +102,7 @@ namespace cctv7
         private void historybtn_Click(object sender, EventArgs e)
         {
             string filePath = executablePathlocal + "\\cctvviewer.exe";
-            string temp = getpathr("D", currentlocation);
+            string temp = getrootedpath("D", currentlocation);
             String temp2 = System.IO.Path.GetFullPath(temp);
 
             try
@@ -125,14 +125,14 @@ namespace cctv7
             }
         }
 
-        private bool Upgraderoutine(string progname, bool helperprogram, string currentlocation2)
+        private bool Upgraderoutine(string progname, bool helperprogram, string startlocation)
         {
             WebClient wc = new WebClient();
             string result = "";
             try
             {
-                string URLpromaker = $"http://www.jaltafen.com/upgrader.php?program={progname}";
-                result = wc.DownloadString(URLpromaker);
+                string upgraderurl = $"http://www.jaltafen.com/upgrader.php?program={progname}";
+                result = wc.DownloadString(upgraderurl);
                 byte[] decodedBytes = Convert.FromBase64String(result);
                 string decodedText = Encoding.UTF8.GetString(decodedBytes);
                 richTextBox1.AppendText("version : " + decodedText + "\r\n");
@@ -153,30 +153,30 @@ namespace cctv7
                 {
                     richTextBox1.AppendText("서버파일이 최신입니다. \r\n");
                     // 사용자에게 승인 받기 (Yes/No 버튼이 포함된 메시지 박스)
-                    DialogResult result4 = MessageBox.Show("서버파일이 최신입니다 업그레이드 하시겠습니까?", "업그레이드 알림",
+                    DialogResult answer = MessageBox.Show("서버파일이 최신입니다 업그레이드 하시겠습니까?", "업그레이드 알림",
                                                               MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                    if (result4 == DialogResult.Yes)
+                    if (answer == DialogResult.Yes)
                     {
                         Task.Run(() =>
                         {
                             try
                             {
-                                URLpromaker = $"http://www.jaltafen.com/upgrader.php?program={progname}&upgrade=upgradenow";
-                                result = wc.DownloadString(URLpromaker);
+                                upgraderurl = $"http://www.jaltafen.com/upgrader.php?program={progname}&upgrade=upgradenow";
+                                result = wc.DownloadString(upgraderurl);
                                 byte[] decodedBytes2 = Convert.FromBase64String(result);
                                 string ext = Path.GetExtension(currentFilePath);
-                                string backw = currentFilePath.Replace(ext, ".exe");
-                                string newpath = currentFilePath.Replace(ext, "_b.exe");
+                                string programpath = currentFilePath.Replace(ext, ".exe");
+                                string backuppath = currentFilePath.Replace(ext, "_b.exe");
 
                                 try
                                 {
                                     // 대상 파일이 이미 존재할 경우 덮어쓰기
-                                    if (File.Exists(newpath))
+                                    if (File.Exists(backuppath))
                                     {
-                                        File.Delete(newpath);
+                                        File.Delete(backuppath);
                                     }
                                     // 파일을 지정한 디렉터리로 이동 (경로에서 디렉터리를 변경하는 것이 파일명 변경)
-                                    File.Move(backw, newpath);
+                                    File.Move(programpath, backuppath);
                                     Console.WriteLine("파일 이름이 변경되었습니다.");
                                 }
                                 catch (IOException ex)
@@ -184,12 +184,11 @@ namespace cctv7
                                     Console.WriteLine($"파일을 이동하는 중 오류가 발생했습니다: {ex.Message}");
                                 }
 
-                                string? outputFilePath = backw;
-                                System.IO.File.WriteAllBytes(outputFilePath, decodedBytes2);
-                                FileInfo fileInfo2 = new FileInfo(outputFilePath!);
+                                System.IO.File.WriteAllBytes(programpath, decodedBytes2);
+                                FileInfo fileInfo2 = new FileInfo(programpath);
                                 fileInfo2.CreationTime = DateTime.Now;
 
-                                Process.Start(outputFilePath, currentlocation2 == "" ? "" : "\"" + EscapeArgument(currentlocation2) + "\"");
+                                Process.Start(programpath, startlocation == "" ? "" : "\"" + EscapeArgument(startlocation) + "\"");
                             }
                             catch (Exception ex)
                             {
@@ -718,13 +717,13 @@ namespace cctv7
             ((Button)sender).Enabled = true;
         }
 
-        public void disablefunction(bool temp)
+        public void disablefunction(bool enabled)
         {
             foreach (Control childControl in this.Controls)
             {
                 if (childControl is Button || childControl is ComboBox || childControl is CheckBox || childControl is TextBox)
                 {
-                    childControl.Enabled = temp;
+                    childControl.Enabled = enabled;
                 }
             }
         }
