@@ -157,10 +157,10 @@ namespace cctv7.codes.Check_Id
         /// The argument is a file path. The whole file is read into memory and reduced to a
         /// 7-letter code.
         /// </summary>
-        public string lost_in_space_dll(string lost_in_space_dll)
+        public string lost_in_space_dll(string filePath)
         {
             //방법1
-            byte[] fileBytes = File.ReadAllBytes(lost_in_space_dll);
+            byte[] fileBytes = File.ReadAllBytes(filePath);
             // 예: 합산 기반 해시 계산
             finalHash = SimpleCharHash(fileBytes,7).ToString();
             return finalHash;

@@ -100,7 +100,7 @@ namespace cctv7.codes.RTSP
                 // Feed payload into decoder
                 int err = aacDecoder_Fill(_dec, ptr, lenPtr, lenPtr);
 
-                if (err != AAC_DEC_OK && err != AAC_DEC_OK)
+                if (err != AAC_DEC_OK)
                 {
                     throw new ApplicationException($"aacDecoder_Fill failed: {err}");
                 }

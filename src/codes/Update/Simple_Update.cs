@@ -173,7 +173,7 @@ namespace cctv7.codes.Update
 
      
 
-        public async Task initailizeProgress()
+        public async Task initializeProgress()
         {
             try
             {
